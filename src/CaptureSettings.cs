@@ -1,0 +1,54 @@
+using System.Windows;
+
+using Cyrofen.FensaVik.PlugIn;
+using Cyrofen.FensaVik.Extensions.Services;
+
+namespace Cyrofen.FensaVik.MediaImporter
+{
+    /// <summary>
+    /// Pairs a display name with a quality level; the name is what the capture choices show,
+    /// Quality is the value used.
+    /// </summary>
+    public class QualityClass
+    {
+        public QualityClass(string name, int quality)
+        {
+            this.Name = name;
+            this.Quality = quality;
+        }
+
+        public string Name { get; set; }
+
+        public int Quality { get; set; }
+    }
+    /// <summary>
+    /// Pairs a display name with a device capture format from UnifiedDeviceIOLib.
+    /// </summary>
+    public class VideoFormatClass
+    {
+        public VideoFormatClass(string name, UnifiedDeviceIOLib._ECaptureFormat format)
+        {
+            this.Name = name;
+            this.Format = format;
+        }
+
+        public string Name { get; set; }
+
+        public UnifiedDeviceIOLib._ECaptureFormat Format { get; set; }
+    }
+    /// <summary>
+    /// Pairs a display name with a BurnFormat, including NONE for no burning.
+    /// </summary>
+    public class BurnFormatClass
+    {
+        public BurnFormatClass(string name, BurnFormat burnFormat)
+        {
+            this.Name = name;
+            this.Format = burnFormat;
+        }
+
+        public string Name { get; set; }
+
+        public BurnFormat Format { get; set; }
+    }
+}

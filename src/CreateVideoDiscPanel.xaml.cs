@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using Cyrofen.FensaVik.DeviceIOWrapper;
+using Cyrofen.FensaVik.DeviceIOWrapper.EventArgs;
+namespace Cyrofen.FensaVik.MediaImporter
+{
+    public partial class CreateVideoDiscPanel : UserControl
+    {
+        /// <summary>
+        /// Progress panel for disc creation; controls are set from elsewhere.
+        /// </summary>
+        public CreateVideoDiscPanel()
+        {
+            InitializeComponent();
+
+        }
+    }
+}
