@@ -1,5 +1,4 @@
 using Cyrofen.FensaVik.DeviceIOWrapper;
-using Cyrofen.FensaVik.Authoring;
 using Cyrofen.FensaVik.Core;
 using System.Windows;
 using Cyrofen.FensaVik.PluginCommon;

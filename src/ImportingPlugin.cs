@@ -15,7 +15,6 @@ namespace Cyrofen.FensaVik.MediaImporter
 	using Cyrofen.FensaVik.PluginCommon;
 	using Cyrofen.FensaVik.DeviceIOWrapper;
 	using Cyrofen.FensaVik.Core.Win7Helper;
-	using Cyrofen.FensaVik.Core.Helpers;
     using Cyrofen.FensaVik.SharedUI;
     using UnifiedDeviceIOLib;
 
@@ -851,10 +850,10 @@ namespace Cyrofen.FensaVik.MediaImporter
 			GGDeviceIOManager.GetInstance().ImportCompleted -= new MoreParameterDelegate(ImportingPlugin_ImportCompleted);
             GGDeviceIOManager.GetInstance().ImportCompletedEx -= new ImportCompletedEventHandler(ImportingPlugin_ImportCompletedEx);
 
-            // The view and view model are dropped, so the plugin needs InitializeCore again before
-            // it is reused.
+            // The view is dropped, so the plugin needs InitializeCore again before it is reused;
+            // the view model starts empty so the next SetImportDatas has a list to fill.
             this._ImportingView = null;
-            this._ImportingViewModel = null;
+            this._ImportingViewModel = new ImportingViewModel();
 
             this._MainWindowPtr = IntPtr.Zero;
             this.ExtraMessageForImportFinish = string.Empty;

@@ -9,7 +9,7 @@ namespace Cyrofen.FensaVik.MediaImporter
     /// Change notices can be switched off while items are added or removed in bulk, then restored
     /// by Refresh with a single Reset so bound views rebuild once.
     /// </summary>
-    public class MediaImportCollection : ObservableCollection<ImportItem>
+    public class MediaImportCollection<T> : ObservableCollection<T>
     {
         public bool DisableNotify { get; set; }
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)

@@ -6,14 +6,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Cyrofen.FensaVik.Core;
-using Cyrofen.FensaVik.Core.Graphics;
-using Cyrofen.FensaVik.Core.Graphics.Imaging;
 using Cyrofen.FensaVik.Create.AuthoringCore;
-using Cyrofen.FensaVik.Create.AuthoringData;
-using Cyrofen.FensaVik.Create.AuthoringWrapper;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.SharedUI;
-using Cyrofen.FensaVik.UI.Controls;
 using System.ComponentModel;
 namespace Cyrofen.FensaVik.MediaImporter
 {

@@ -32,6 +32,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         DVD = 0,
         BD = 1,
         DVD_VR = 2,
+        Empty = 3,
     }
 
     public enum DVOperationMode

@@ -1,0 +1,115 @@
+// Stand-in for the host's DeviceIOWrapper library: the items that a device lists and imports,
+// with only the members that src/ calls.
+using System;
+using System.ComponentModel;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Cyrofen.FensaVik.PluginCommon;
+using UnifiedDeviceIOLib;
+
+namespace Cyrofen.FensaVik.DeviceIOWrapper
+{
+    public class ImportItem : IImportItem, INotifyPropertyChanged
+    {
+        public delegate void GetThumbnailCompletedEvent(ImportItem item);
+
+        private short _importProgress;
+        private bool _isImportCompleted;
+        private bool _hasBeenImported;
+        private double _importOpacity = 1.0;
+        private ImageSource _thumbnail;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        public event GetThumbnailCompletedEvent GetThumbnailCompletedEventHandler;
+
+        public long ItemSize { get; set; }
+
+        public short ImportProgress
+        {
+            get { return _importProgress; }
+            set { _importProgress = value; OnPropertyChanged("ImportProgress"); }
+        }
+
+        public bool IsImportCompleted
+        {
+            get { return _isImportCompleted; }
+            set { _isImportCompleted = value; OnPropertyChanged("IsImportCompleted"); }
+        }
+
+        public bool HasBeenImported
+        {
+            get { return _hasBeenImported; }
+            set { _hasBeenImported = value; OnPropertyChanged("HasBeenImported"); }
+        }
+
+        public double ImportOpacity
+        {
+            get { return _importOpacity; }
+            set { _importOpacity = value; OnPropertyChanged("ImportOpacity"); }
+        }
+
+        public ImageSource Thumbnail
+        {
+            get { return _thumbnail; }
+            set { _thumbnail = value; OnPropertyChanged("Thumbnail"); }
+        }
+
+        public virtual void ItemClearMemory()
+        {
+            _thumbnail = null;
+        }
+
+        protected void OnPropertyChanged(string name)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+
+        protected void OnThumbnailCompleted()
+        {
+            GetThumbnailCompletedEventHandler?.Invoke(this);
+        }
+    }
+
+    public class ImportFileItem : ImportItem, IIncrementalImport
+    {
+        public ImportFileItem(string filePath)
+        {
+            FilePath = filePath;
+        }
+
+        public string FilePath { get; private set; }
+        public string FileName { get { return System.IO.Path.GetFileName(FilePath); } }
+        public long FileSize { get { return ItemSize; } }
+        public Cyrofen.FensaVik.SharedUI.Win32API.FILETIME FileCreateTime { get; set; }
+        public Cyrofen.FensaVik.SharedUI.Win32API.FILETIME FileLastWriteTime { get; set; }
+    }
+
+    public class ImportAudioItem : ImportItem
+    {
+        public uint TitleIndex { get; set; }
+        public string FilePath { get; set; }
+    }
+
+    public class ImportDVDItem : ImportItem
+    {
+        public DVDObject DVDObject { get; set; }
+        public _EDVDDevObjType DVDObjectType { get; set; }
+        public uint TitleIndex { get; set; }
+        public uint ObjectIndex { get; set; }
+        public uint PresentIndex { get; set; }
+        public string ShowName { get; set; }
+    }
+
+    public class ImportScannerItem : ImportItem
+    {
+        public ImportScannerItem(BitmapSource image, string name)
+        {
+            Image = image;
+            Name = name;
+            Thumbnail = image;
+        }
+
+        public BitmapSource Image { get; private set; }
+        public string Name { get; private set; }
+    }
+}
