@@ -73,7 +73,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         }
     }
 
-    public class MediaDevice
+    public partial class MediaDevice
     {
         public string DeviceName { get; set; }
         public UnifiedDeviceIOLib.IDeviceIODevice DeviceIODevice { get; set; }

@@ -9,7 +9,7 @@ using UnifiedDeviceIOLib;
 
 namespace Cyrofen.FensaVik.DeviceIOWrapper
 {
-    public class ImportItem : IImportItem, INotifyPropertyChanged
+    public partial class ImportItem : IImportItem, INotifyPropertyChanged
     {
         public delegate void GetThumbnailCompletedEvent(ImportItem item);
 

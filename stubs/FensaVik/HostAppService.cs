@@ -14,7 +14,7 @@ using Microsoft.Win32;
 
 namespace Cyrofen.FensaVik.PluginCommon
 {
-    public class HostAppService : IAppService
+    public partial class HostAppService : IAppService
     {
         private readonly List<IMediaPlugin> _plugins = new List<IMediaPlugin>();
 

@@ -214,7 +214,7 @@ namespace Cyrofen.FensaVik.PluginCommon
         void UnMonitorFolder(string folder);
     }
 
-    public interface IAppService
+    public partial interface IAppService
     {
         string AppServiceName { get; }
         IDictionary<string, object> AppProperties { get; }
@@ -238,7 +238,7 @@ namespace Cyrofen.FensaVik.PluginCommon
     /// OnPreExecuteCore then OnExecuteCore, Close runs OnCloseCore and OnCleanup, Abort runs
     /// OnAbortCore and OnCleanup. Closed and Aborted tell the caller (the host) the plug-in ended.
     /// </summary>
-    public abstract class MediaPluginBase : IMediaPlugin
+    public abstract partial class MediaPluginBase : IMediaPlugin
     {
         protected IAppService _appService;
         protected IDictionary<string, object> _properties = new Dictionary<string, object>();

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 
 namespace Cyrofen.FensaVik.SharedUI
 {
-    public class DirectoryTreeView : TreeView
+    public partial class DirectoryTreeView : TreeView
     {
         public DirectoryTreeView()
         {
