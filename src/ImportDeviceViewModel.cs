@@ -241,5 +241,27 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         #endregion
     }
+
+    public class ScannerImportDataModel : ImportDeviceDataModel
+    {
+        /// <summary>
+        /// Frees the scanned pages' memory, then empties the list, the selection and its total and
+        /// removes the view filter.
+        /// </summary>
+        public void ClearMediaItemList()
+        {
+            int nCount = _MediaItemList.Count;
+            for (int i = 0; i < nCount; i++)
+            {
+                _MediaItemList[i].ItemClearMemory();
+                _MediaItemList[i] = null;
+            }
+            _MediaItemList.Clear();
+            _SelectedMediaItemList.Clear();
+            ImportTotalSize = 0;
+
+            _MediaItemCollection.Filter = null;
+        }
+    }
     #endregion
 }

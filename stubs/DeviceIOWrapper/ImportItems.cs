@@ -79,6 +79,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
 
         public string FilePath { get; private set; }
         public string FileName { get { return System.IO.Path.GetFileName(FilePath); } }
+        public _EFileMediaType MediaType { get; set; }
         public long FileSize { get { return ItemSize; } }
         public Cyrofen.FensaVik.SharedUI.Win32API.FILETIME FileCreateTime { get; set; }
         public Cyrofen.FensaVik.SharedUI.Win32API.FILETIME FileLastWriteTime { get; set; }
@@ -102,14 +103,14 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
 
     public class ImportScannerItem : ImportItem
     {
-        public ImportScannerItem(BitmapSource image, string name)
+        public ImportScannerItem(BitmapSource image, string filePath)
         {
             Image = image;
-            Name = name;
+            FilePath = filePath;
             Thumbnail = image;
         }
 
         public BitmapSource Image { get; private set; }
-        public string Name { get; private set; }
+        public string FilePath { get; private set; }
     }
 }
