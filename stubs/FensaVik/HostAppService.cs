@@ -123,7 +123,7 @@ namespace Cyrofen.FensaVik.PluginCommon
     public class HostMessageBox : IMessageBoxService
     {
         private string _message;
-        private MessageBoxButton _button;
+        private object _button; // boxed: a WPF enum field would make the host unloadable without the WPF runtime
 
         public bool IsShowing { get; private set; }
 
@@ -134,7 +134,7 @@ namespace Cyrofen.FensaVik.PluginCommon
             _message = message;
             _button = button;
             IsShowing = true;
-            try { return System.Windows.MessageBox.Show(_message, "", _button); }
+            try { return System.Windows.MessageBox.Show(_message, "", (MessageBoxButton)_button); }
             finally { IsShowing = false; }
         }
 
