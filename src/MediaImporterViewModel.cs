@@ -2,13 +2,8 @@ using Cyrofen.FensaVik.PluginCommon;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using System.Windows;
 using System.Windows.Controls;
-using uvmvc.views.explorerview;
 using Microsoft.Win32;
-using Cyrofen.FensaVik.PluginCommon.NavigationEvents;
-using uvmvc.EventParameters;
 using System.Windows.Threading;
-using uvmvc.views.notifyview.MessageBoxView;
-using WinShell.SystemImageList;
 
 namespace Cyrofen.FensaVik.MediaImporter
 {

@@ -65,10 +65,13 @@ namespace Cyrofen.FensaVik.PluginCommon
         void Abort();
     }
 
+    /// <summary>A plug-in the host runs in the background: StartService takes the host's services.</summary>
     public interface IMediaDaemon
     {
-        void StartService(IAppService appService);
-        void StopService();
+        bool IsRunning { get; }
+        bool StartServiceInWorkerThread { get; set; }
+        bool StartService(ServiceContainer serviceContainer);
+        bool StopService();
     }
 
     public interface IAppBehavior
