@@ -12,7 +12,6 @@ namespace Cyrofen.FensaVik.MediaImporter
     using System.Windows.Media.Animation;
     using Cyrofen.FensaVik.Core;
     using Cyrofen.FensaVik.DeviceIOWrapper;
-    using Cyrofen.FensaVik.MediaImporter.Resources;
     using Cyrofen.FensaVik.PluginCommon;
     using UnifiedDeviceIOLib;
     using Cyrofen.FensaVik.SharedUI;
@@ -649,13 +648,13 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 Application.Current.Dispatcher.BeginInvoke(
                            System.Windows.Threading.DispatcherPriority.Background,
-                           new VoidDelegate(CloseBusyCursor), false);
+                           new VoidDelegate(CloseBusyCursor));
             }
             else if (lStatus == _EAlbumStatus.STATUS_NOTIFY_ERROR)
             {
                 Application.Current.Dispatcher.BeginInvoke(
                            System.Windows.Threading.DispatcherPriority.Background,
-                           new VoidDelegate(CloseBusyCursor), false);
+                           new VoidDelegate(CloseBusyCursor));
             }
         }
 
@@ -805,6 +804,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             this.UnInstallDeviceChangeSetting();
             this.UnInstallDeviceNotify();
+            this.ReleaseRipDevice();
+            this.RemoveAddImportItemToMLEPanel();
             // Resetting these lets the next run load the view and start an import again.
             _ImportStart = false;
             this._AudioDiscImportView = null;

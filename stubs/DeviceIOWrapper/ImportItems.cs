@@ -85,7 +85,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         public Cyrofen.FensaVik.SharedUI.Win32API.FILETIME FileLastWriteTime { get; set; }
     }
 
-    public class ImportAudioItem : ImportItem
+    public partial class ImportAudioItem : ImportItem
     {
         public uint TitleIndex { get; set; }
         public string FilePath { get; set; }
