@@ -3,17 +3,9 @@ using System.Collections.Generic;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.PluginCommon;
 using Cyrofen.FensaVik.SharedUI;
-using Cyrofen.FensaVik.SharedUI.NavigationAndPurpose;
 
 namespace Cyrofen.FensaVik.MediaImporter
 {
-    public interface IDVDTitleInfo
-    {
-        bool IsSelected { get; set; }
-
-        int Index { get; }
-    }
-
     /// <summary>
     /// Process-wide singleton that keeps the per-title selection flags and the check boxes showing
     /// them in step.

@@ -6,16 +6,10 @@ using System.Windows.Threading;
 using System.Windows.Media.Imaging;
 using Cyrofen.FensaVik.Core;
 using Cyrofen.FensaVik.DeviceIOWrapper;
-using Cyrofen.FensaVik.Core.Graphics.Imaging;
 using Cyrofen.FensaVik.Create.AuthoringCore;
-using Cyrofen.FensaVik.Create.AuthoringWrapper;
-using Cyrofen.FensaVik.UI.Controls;
-using ResourceHelper = Cyrofen.FensaVik.Core.Graphics.Imaging.ResourceHelper;
-using GGProject = Cyrofen.FensaVik.Core.Project;
-using Cyrofen.FensaVik.MediaImporter.Resources;
 using Microsoft.Win32.SafeHandles;
-using uvMVC;
-using ShellProviders;
+using Cyrofen.FensaVik.PluginCommon;
+using UnifiedDeviceIOLib;
 namespace Cyrofen.FensaVik.MediaImporter
 {
     /// <summary>
@@ -52,7 +46,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             _MediaItemImportView.ImportControlPanel.ImportButton.IsEnabled = false;
             ImportDVDHelper.GetInstance().ClearTitleCheckBox();
             WaitStopEnumingObject();
-            PluginClearMediaItemList();
+            PluginClearMediaItemList(0);
             this.ImportDeviceDataModel.CurrentMediaDevice = discDevice;
             // A null device means the combo box has no usable disc drive, so the empty-list
             // message is shown instead of enumerating.
@@ -60,7 +54,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 _MediaItemImportView.NoFilesTB.Visibility = Visibility.Collapsed;
                 _appService.BusyCursor.Show();
-                EnumObjects();
+                EnumObjects(1);
             }
             else
             {

@@ -17,7 +17,6 @@ using Cyrofen.FensaVik.Create;
 using Cyrofen.FensaVik.SharedUI;
 using Cyrofen.FensaVik.PluginCommon;
 using Cyrofen.FensaVik.DeviceIOWrapper;
-using Cyrofen.FensaVik.Resources;
 
 namespace Cyrofen.FensaVik.MediaImporter
 {
@@ -52,6 +51,10 @@ namespace Cyrofen.FensaVik.MediaImporter
         public bool AutoExitMode = false;
         public int _IsRecursiveSearch = 0;
         public bool _customizedForFJ = false;
+
+        // Opacity of the import icon and play handle of an item: shown, or hidden.
+        protected const double DISPLAY_ITEM_OPACITY = 1.0;
+        protected const double HIDDEN_ITEM_OPACITY = 0.0;
 
         protected MediaItemImportView _MediaItemImportView;
         protected MediaItemImportViewModel _MediaItemImportViewModel;

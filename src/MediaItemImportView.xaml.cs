@@ -1,13 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Cyrofen.FensaVik.Core.Graphics.Imaging;
 using Cyrofen.FensaVik.SharedUI;
 using Cyrofen.FensaVik.Core;
-using Cyrofen.FensaVik.Core.EditorEnvironment;
 using Cyrofen.FensaVik.DeviceIOWrapper;
-using Cyrofen.FensaVik.UI.Controls;
-using Cyrofen.FensaVik.Core.Graphics;
 using System.Windows.Threading;
 namespace Cyrofen.FensaVik.MediaImporter
 {

@@ -1,21 +1,15 @@
 using Cyrofen.FensaVik.PluginCommon;
 using System;
 using System.Diagnostics;
-using System.Runtime.Remoting.Lifetime;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using uvmvc.views.explorerview;
-using Cyrofen.FensaVik.CoreUtility;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.MediaImporter;
 using Cyrofen.FensaVik.Core;
 
-using uvmvc.ViewModels.WrapPanelLib;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using uvmvc.EventParameters;
-using uvmvc.views.notifyview.MessageBoxView;
 using UnifiedDeviceIOLib;
 
 namespace Cyrofen.FensaVik.MediaImporter

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using uvMVC;
-using Cyrofen.FensaVik.Media;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.Core;
 using System.Windows.Media.Imaging;
@@ -13,7 +11,6 @@ using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Windows.Resources;
-using Cyrofen.FensaVik.Services;
 using System.Windows.Media.Animation;
 
 namespace Cyrofen.FensaVik.MediaImporter

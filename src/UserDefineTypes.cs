@@ -69,6 +69,9 @@ namespace Cyrofen.FensaVik.MediaImporter
         Videos = 1,
         Music = 2,
         RecordedTV = 3,
+        BlankFolder = 4,
+        Image = 5,
+        BDVideo = 6,
     }
     #endregion
 

@@ -6,8 +6,6 @@ using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.PluginCommon;
 using Microsoft.Win32;
 using Cyrofen.FensaVik.Core;
-using Cyrofen.FensaVik.Utilities;
-using SharedUIComponent;
 using UnifiedDeviceIOLib;
 using System.Runtime.InteropServices;
 using System.Windows.Threading;
@@ -158,7 +156,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 {
                     // Video mode accepts only camcorders and DVD drives in the video category;
                     // image mode accepts only still cameras.
-                    if ((md.DeviceCategory & _EDeviceCategory._EDeviceCategory_VideoOrImage) != 0 && ((md.DeviceType == _EDeviceType._EDeviceType_Camcorder) || md.DeviceType == _EDeviceType._EDeviceType_DVDDrive))
+                    if ((md.DeviceCategory & (uint)_EDeviceCategory._EDeviceCategory_VideoOrImage) != 0 && ((md.DeviceType == _EDeviceType._EDeviceType_Camcorder) || md.DeviceType == _EDeviceType._EDeviceType_DVDDrive))
                     {
                         AddDevice(md);
                     }
@@ -264,7 +262,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             MediaDevice md = o as MediaDevice;
             // && binds tighter than ||, so any MediaDSCDevice is added regardless of the null and
             // category test.
-            if (md != null && ((md.DeviceCategory & _EDeviceCategory._EDeviceCategory_VideoOrImage) != 0 && md.DeviceType != _EDeviceType._EDeviceType_Camcorder) || md is MediaDSCDevice)
+            if (md != null && ((md.DeviceCategory & (uint)_EDeviceCategory._EDeviceCategory_VideoOrImage) != 0 && md.DeviceType != _EDeviceType._EDeviceType_Camcorder) || md is MediaDSCDevice)
             {
                 AddDevice(md);
             }
@@ -282,7 +280,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             MediaDevice md = o as MediaDevice;
             // Ignores devices that are neither in the video category nor still cameras.
-            if (md == null || ((md.DeviceCategory & _EDeviceCategory._EDeviceCategory_VideoOrImage) == 0 && !(md is MediaDSCDevice)))
+            if (md == null || ((md.DeviceCategory & (uint)_EDeviceCategory._EDeviceCategory_VideoOrImage) == 0 && !(md is MediaDSCDevice)))
                 return;
 
             DeviceRemoveBehavior(md);

@@ -11,7 +11,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
 {
     public partial class ImportItem : IImportItem, INotifyPropertyChanged
     {
-        public delegate void GetThumbnailCompletedEvent(ImportItem item);
+        public delegate void GetThumbnailCompletedEvent(ImportItem item, bool isSuccess);
 
         private short _importProgress;
         private bool _isImportCompleted;
@@ -64,13 +64,13 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
 
-        protected void OnThumbnailCompleted()
+        protected void OnThumbnailCompleted(bool isSuccess)
         {
-            GetThumbnailCompletedEventHandler?.Invoke(this);
+            GetThumbnailCompletedEventHandler?.Invoke(this, isSuccess);
         }
     }
 
-    public class ImportFileItem : ImportItem, IIncrementalImport
+    public partial class ImportFileItem : ImportItem, IIncrementalImport
     {
         public ImportFileItem(string filePath)
         {
@@ -91,7 +91,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         public string FilePath { get; set; }
     }
 
-    public class ImportDVDItem : ImportItem
+    public partial class ImportDVDItem : ImportItem
     {
         public DVDObject DVDObject { get; set; }
         public _EDVDDevObjType DVDObjectType { get; set; }

@@ -21,8 +21,11 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         public event ScannerScanCompletedEventHandler ScannerScanCompleted;
         public event VoidOneDelegate ScannerAPClose;
 
-        /// <summary>The categories of devices the plug-in works with; nothing is detected here.</summary>
-        public void InitPluginsByDeviceCategory(_EDeviceCategory category) { }
+        /// <summary>
+        /// The categories of devices the plug-in works with; only the file devices (the drives,
+        /// FileDevice.cs) are detected here.
+        /// </summary>
+        public void InitPluginsByDeviceCategory(_EDeviceCategory category) { InitFileDevices(category); }
 
         public void ScannerScan(IDeviceIODevice device)
         {

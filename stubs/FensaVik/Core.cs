@@ -9,7 +9,7 @@ namespace Cyrofen.FensaVik.Core
 
     public enum EventState { Normal, Recycled }
 
-    public static class EnvironmentHelper
+    public static partial class EnvironmentHelper
     {
         public static string GetMyPictures() { return Environment.GetFolderPath(Environment.SpecialFolder.MyPictures); }
         public static string GetMyVideos() { return Environment.GetFolderPath(Environment.SpecialFolder.MyVideos); }

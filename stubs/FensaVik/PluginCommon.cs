@@ -200,7 +200,7 @@ namespace Cyrofen.FensaVik.PluginCommon
         IEnumerable FilterView { get; }
     }
 
-    public interface IMediaLibrary
+    public partial interface IMediaLibrary
     {
         IEventList AllEventsList { get; }
         IMediaEvent GetMediaEvent(string folder);

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace Cyrofen.FensaVik.SharedUI
 {
-    public static class Win32API
+    public static partial class Win32API
     {
         public struct FILETIME
         {

@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using Cyrofen.FensaVik.DeviceIOWrapper;
+using Cyrofen.FensaVik.MediaImporter;
+using Xunit;
+
+namespace MediaImporter.Tests
+{
+    /// <summary>
+    /// The file importers. Their plug-ins, views and data models are WPF objects (the plug-in's
+    /// constructor makes its thumbnail, a data model makes a ListCollectionView), so the sorted
+    /// insert runs on a plug-in made without its constructor, holding only the item list.
+    /// ImportDVDHelper's title state (its check box list is of WPF type) and the property parsing
+    /// of VideoImportPlugin (InitializeCore goes on to make the view) can't run here.
+    /// </summary>
+    public class MediaItemSortTests
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        private static MediaItemImportPlugin PluginOver(MediaImportCollection<ImportItem> list)
+        {
+            var dataModel = (MediaItemImportDataModel)RuntimeHelpers.GetUninitializedObject(typeof(MediaItemImportDataModel));
+            typeof(ImportDeviceDataModel).GetField("_MediaItemList", Any).SetValue(dataModel, list);
+            var viewModel = new MediaItemImportViewModel();
+            typeof(MediaItemImportViewModel).GetField("_MediaItemImportDataModel", Any).SetValue(viewModel, dataModel);
+            var plugin = (MediaItemImportPlugin)RuntimeHelpers.GetUninitializedObject(typeof(MediaItemImportPlugin));
+            typeof(MediaItemImportPlugin).GetField("_MediaItemImportViewModel", Any).SetValue(plugin, viewModel);
+            return plugin;
+        }
+
+        private static object Call(MediaItemImportPlugin plugin, string method, params object[] args)
+        {
+            return typeof(MediaItemImportPlugin).GetMethod(method, Any).Invoke(plugin, args);
+        }
+
+        /// <summary>Inserts as the enumeration does: each item where SortMediaItem says.</summary>
+        private static string[] Insert(params string[] paths)
+        {
+            var list = new MediaImportCollection<ImportItem>();
+            MediaItemImportPlugin plugin = PluginOver(list);
+            foreach (string path in paths)
+            {
+                var item = new ImportFileItem(path);
+                list.Insert((int)Call(plugin, "SortMediaItem", item), item);
+            }
+            return list.Select(i => ((ImportFileItem)i).FilePath).ToArray();
+        }
+
+        [Fact]
+        public void ListedItemsStaySortedByPathWithoutExtensionIgnoringCase()
+        {
+            string[] names = Enumerable.Range(0, 40).Select(i => Path.Combine("Pics", "img" + (i * 7 % 40).ToString("00") + (i % 2 == 0 ? ".JPG" : ".avi"))).ToArray();
+            string[] expected = names.OrderBy(n => Path.ChangeExtension(n, null), StringComparer.OrdinalIgnoreCase).ToArray();
+            Assert.Equal(expected, Insert(names));
+
+            Assert.Equal(new[] { "a.png", "B.jpg", "b.mp4", "c.wav" }, Insert("c.wav", "b.mp4", "a.png", "B.jpg"));
+            Assert.Equal(new[] { "b.jpg", "b.png", "b.avi" }, Insert("b.avi", "b.png", "b.jpg"));
+        }
+
+        [Fact]
+        public void RemoveExtensionCutsAtTheLastPeriodOnly()
+        {
+            MediaItemImportPlugin plugin = PluginOver(new MediaImportCollection<ImportItem>());
+            Assert.Equal("a.b", Call(plugin, "RemoveExtension", "a.b.jpg"));
+            Assert.Equal("noext", Call(plugin, "RemoveExtension", "noext"));
+            Assert.Null(Call(plugin, "RemoveExtension", new object[] { null }));
+        }
+    }
+
+    public class DVDChapterTests
+    {
+        private static ImportDVDItem Chapter(uint title, uint obj)
+        {
+            return new ImportDVDItem { TitleIndex = title, ObjectIndex = obj, PresentIndex = title };
+        }
+
+        [Fact]
+        public void ChaptersAreSortedByTitleThenChapterAndAnEmptyDiscDropsTheChosenTitles()
+        {
+            ImportDVDItem a = Chapter(2, 1), b = Chapter(1, 3), c = Chapter(1, 0), d = Chapter(0, 5);
+            var selected = new[] { a, b, c, d };
+
+            Assert.Equal(new[] { d, c, b, a }, ImportDVDHelper.FilterImportChapters(DVDType.DVD, selected, new System.Collections.Generic.List<uint> { 1 }));
+            Assert.Equal(new[] { d, a }, ImportDVDHelper.FilterImportChapters(DVDType.Empty, selected, new System.Collections.Generic.List<uint> { 1 }));
+        }
+    }
+
+    public class ResourceLoaderFJTests
+    {
+        [Fact]
+        public void EveryOemIdThatSrcLoadsResolves()
+        {
+            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "src", "MediaImporter.csproj")))
+            {
+                root = root.Parent;
+            }
+            var ids = Directory.GetFiles(Path.Combine(root.FullName, "src"), "*.cs")
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"ResourceLoaderFJ\.LoadString\(\s*""([^""]+)""\s*\)"))
+                .Select(m => m.Groups[1].Value).Distinct().ToList();
+
+            Assert.NotEmpty(ids);
+            Assert.All(ids, id => Assert.False(string.IsNullOrWhiteSpace(ResourceLoaderFJ.LoadString(id)), id));
+        }
+    }
+}
