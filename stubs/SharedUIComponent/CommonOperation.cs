@@ -1,5 +1,5 @@
-// Stand-in for the host's SharedUI visual-tree helpers (CommonOperation), with only the members
-// that src/ calls.
+// Stand-in for the host's SharedUIComponent library: helpers that search the visual tree, with only
+// the members that src/ calls (the audio CD page's GetDescendantByName is in AudioDisc.cs).
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -8,14 +8,15 @@ namespace Cyrofen.FensaVik.SharedUI
 {
     public static partial class CommonOperation
     {
-        /// <summary>The element itself or its nearest visual parent of the given type; null if none.</summary>
-        public static DependencyObject FindAncestor(Type ancestorType, DependencyObject element)
+        /// <summary>The nearest element up the tree (the element itself first) that is of the type, or null.</summary>
+        public static FrameworkElement FindAncestor(Type type, DependencyObject element)
         {
-            while (element != null && !ancestorType.IsInstanceOfType(element))
+            while (element != null && !type.IsInstanceOfType(element))
             {
-                element = VisualTreeHelper.GetParent(element);
+                DependencyObject parent = (element is Visual) ? VisualTreeHelper.GetParent(element) : null;
+                element = parent ?? LogicalTreeHelper.GetParent(element);
             }
-            return element;
+            return element as FrameworkElement;
         }
     }
 }
