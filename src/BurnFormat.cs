@@ -1,8 +1,5 @@
 using System.Windows;
 
-using Cyrofen.FensaVik.PlugIn;
-using Cyrofen.FensaVik.Extensions.Services;
-
 namespace Cyrofen.FensaVik.MediaImporter
 {
     /// <summary>

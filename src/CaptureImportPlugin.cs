@@ -23,7 +23,6 @@ using Cyrofen.FensaVik.VolumeControl;
 using ResourcesLibrary;
 
 using UnifiedDeviceIOLib;
-using D3DImageSourceTesting;
 
 
 namespace Cyrofen.FensaVik.MediaImporter
@@ -271,7 +270,8 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
 
             FolderType folderType = FolderType.Videos;
-            if (this is TVImportPlugin)
+            // The TV importer is matched by name, as its class is not in every build of this base.
+            if (GetType().Name == "TVImportPlugin")
             {
                 folderType = FolderType.RecordedTV;
             }
@@ -884,8 +884,18 @@ namespace Cyrofen.FensaVik.MediaImporter
         }
 
 
+        /// <summary>
+        /// A click on either capture button runs CaptureBT_Click and then, through these bindings
+        /// on the view, the view model's command. OnCleanup clears the bindings.
+        /// </summary>
         protected virtual void InstallCommandBindings()
         {
+            Core.CommandModel videoCommand = CaptureDeviceViewModel.CaptureVideoCommandModel;
+            Core.CommandModel imageCommand = CaptureDeviceViewModel.CaptureImageCommandModel;
+            _CaptureBaseView.CommandBindings.Add(new CommandBinding(videoCommand.Command, videoCommand.OnExecute));
+            _CaptureBaseView.CommandBindings.Add(new CommandBinding(imageCommand.Command, imageCommand.OnExecute));
+            _CaptureBaseView.CapturePanel.CaptureVideoBT.Command = videoCommand.Command;
+            _CaptureBaseView.CapturePanel.CaptureImageBT.Command = imageCommand.Command;
         }
 
         protected virtual void UnReLayoutView()
@@ -1473,8 +1483,8 @@ namespace Cyrofen.FensaVik.MediaImporter
                     break;
             }
 
-            // Nothing happens at either end of the list.
-            if ((bNext && i == iCount - 1) || (!bNext && i == 0))
+            // Nothing happens at either end of the list, nor when no item is previewed.
+            if (i == iCount || (bNext && i == iCount - 1) || (!bNext && i == 0))
                 return;
             i += bNext ? 1 : -1;
             _CaptureBaseView.MediaTray.SelectedIndex = i;

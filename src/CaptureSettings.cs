@@ -1,8 +1,5 @@
 using System.Windows;
 
-using Cyrofen.FensaVik.PlugIn;
-using Cyrofen.FensaVik.Extensions.Services;
-
 namespace Cyrofen.FensaVik.MediaImporter
 {
     /// <summary>
@@ -24,9 +21,9 @@ namespace Cyrofen.FensaVik.MediaImporter
     /// <summary>
     /// Pairs a display name with a device capture format from UnifiedDeviceIOLib.
     /// </summary>
-    public class VideoFormatClass
+    public class CaptureFormatClass
     {
-        public VideoFormatClass(string name, UnifiedDeviceIOLib._ECaptureFormat format)
+        public CaptureFormatClass(string name, UnifiedDeviceIOLib._ECaptureFormat format)
         {
             this.Name = name;
             this.Format = format;

@@ -1,5 +1,3 @@
-using Cyrofen.FensaVik.Plugins.Importers.Resources;
-
 namespace Cyrofen.FensaVik.MediaImporter
 {
     /// <summary>

@@ -71,6 +71,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             if (null == captureItem)
             {
+                _CurrentPath = string.Empty;
                 SelectedImage = string.Empty;
                 CaptureImage.Source = null; 
                 VolumeControlSlider.Visibility = Visibility.Collapsed;

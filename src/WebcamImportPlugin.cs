@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using uvMVC;
-using Cyrofen.FensaVik.Media;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.Core;
 using System.Windows.Media.Imaging;
@@ -14,7 +12,6 @@ using System.Windows.Data;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Windows.Resources;
-using Cyrofen.FensaVik.Services;
 using Cyrofen.FensaVik.VolumeControl;
 
 namespace Cyrofen.FensaVik.MediaImporter
@@ -221,7 +218,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void CountDownTimer_Tick(object sender, EventArgs e)
         {
-            _CaptureBaseView.ManualModeGrid.IsEnabled = true;
+            if (this._CaptureBaseView != null)
+                _CaptureBaseView.ManualModeGrid.IsEnabled = true;
             // Cancellation is checked first, so a stop request made between ticks ends the timer
             // without starting capture.
             if (this._StopCaptureCountDownFlag || this._CaptureBaseView == null)
@@ -339,6 +337,9 @@ namespace Cyrofen.FensaVik.MediaImporter
             // The meter is fed the average of the two channel values from
             // voiceOver_callbackVolume, so its range is set to match that scale.
             _SoundControlPanel.SoundIntensityProgress.Maximum = 17;
+            // The meter listens from here on; monitoring starts as on a return to capture mode.
+            voiceOver.callbackVolume += voiceOver_callbackVolume;
+            CapturePluginChangeModeExtraWork(true);
             // The handler is attached by now, so setting 5 here also sets the recording volume to
             // half scale through MicVolumeControlSlider_ValueChanged.
             _SoundControlPanel.VolumeControlSlider.Value = 5;
@@ -359,12 +360,19 @@ namespace Cyrofen.FensaVik.MediaImporter
             _WebcamSettingPanel.VideoFormatComboBox.SelectedIndex = 0;
             _WebcamSettingPanel.QuailtyComboBox.SelectedIndex = 0;
             _CaptureBaseView.SettingsPanel.SetContent(_WebcamSettingPanel);
+
+            CaptureDeviceViewModel.CaptureVideoCommand cmd = CaptureDeviceViewModel.CaptureVideoCommandModel as CaptureDeviceViewModel.CaptureVideoCommand;
+            cmd.CaptureVideoFailedNotify += new VoidDelegate(WebcamImportPlugin_CaptureVideoFailedNotify);
         }
         #endregion
 
         #region UnReLayoutView
         protected override void UnReLayoutView()
         {
+            CaptureDeviceViewModel.CaptureVideoCommand cmd = CaptureDeviceViewModel.CaptureVideoCommandModel as CaptureDeviceViewModel.CaptureVideoCommand;
+            cmd.CaptureVideoFailedNotify -= new VoidDelegate(WebcamImportPlugin_CaptureVideoFailedNotify);
+            CapturePluginChangeModeExtraWork(false);
+            voiceOver.callbackVolume -= voiceOver_callbackVolume;
             if (_SoundControlPanel != null)
             {
                 _SoundControlPanel.VolumeControlSlider.ValueChanged -= MicVolumeControlSlider_ValueChanged;

@@ -214,7 +214,7 @@ namespace Cyrofen.FensaVik.PluginCommon
     }
 
     /// <summary>The media library: events are folders, media items are files in them.</summary>
-    public class HostMediaLibrary : IMediaLibrary, IEventList
+    public partial class HostMediaLibrary : IMediaLibrary, IEventList
     {
         private readonly ObservableCollection<HostMediaEvent> _events = new ObservableCollection<HostMediaEvent>();
         private readonly HashSet<string> _monitored = new HashSet<string>(StringComparer.OrdinalIgnoreCase);

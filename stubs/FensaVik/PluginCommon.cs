@@ -200,7 +200,7 @@ namespace Cyrofen.FensaVik.PluginCommon
         IEnumerable FilterView { get; }
     }
 
-    public interface IMediaLibrary
+    public partial interface IMediaLibrary
     {
         IEventList AllEventsList { get; }
         IMediaEvent GetMediaEvent(string folder);
@@ -235,8 +235,9 @@ namespace Cyrofen.FensaVik.PluginCommon
 
     /// <summary>
     /// The host's plug-in base: Initialize gives the service and runs InitializeCore, Execute runs
-    /// OnPreExecuteCore then OnExecuteCore, Close runs OnCloseCore and OnCleanup, Abort runs
-    /// OnAbortCore and OnCleanup. Closed and Aborted tell the caller (the host) the plug-in ended.
+    /// OnPreExecuteCore then OnExecuteCore, Close runs OnCleanup then OnCloseCore, Abort runs
+    /// OnCleanup then OnAbortCore (the order the plug-ins' own Abort overrides keep). Closed and
+    /// Aborted tell the caller (the host) the plug-in ended.
     /// </summary>
     public abstract partial class MediaPluginBase : IMediaPlugin
     {
@@ -272,15 +273,15 @@ namespace Cyrofen.FensaVik.PluginCommon
 
         public void Close()
         {
-            OnCloseCore();
             OnCleanup();
+            OnCloseCore();
             Closed?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual void Abort()
         {
-            OnAbortCore();
             OnCleanup();
+            OnAbortCore();
             OnNotifyAborted();
         }
 
