@@ -46,5 +46,4 @@ namespace Cyrofen.FensaVik.MediaImporter
         }
         #endregion
     }
-
 }

@@ -1,5 +1,6 @@
-// Stand-in for the host's ResourcesLibrary: the settings panel that slides in over a page, with only
-// the members that src/ calls. Here it is a plain toggle button that shows or hides the content.
+// Stand-in for the host's ResourcesLibrary assembly: the settings panel that slides out beside an
+// import page. Here a toggle button opens and closes it; while open it shows the content the
+// plug-in set, and each open or close is reported through SlideCompleted.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -15,15 +16,15 @@ namespace ResourcesLibrary
 
         public SettingsPanel()
         {
-            StackPanel panel = new StackPanel();
+            DockPanel panel = new DockPanel();
+            DockPanel.SetDock(_toggle, Dock.Top);
             panel.Children.Add(_toggle);
             panel.Children.Add(_content);
             Content = panel;
-            _toggle.Checked += (s, e) => IsOpen = true;
-            _toggle.Unchecked += (s, e) => IsOpen = false;
+            _toggle.Checked += delegate { IsOpen = true; };
+            _toggle.Unchecked += delegate { IsOpen = false; };
         }
 
-        /// <summary>Raised when the panel has opened (true) or closed (false).</summary>
         public event SlideCompletedEventHandler SlideCompleted;
 
         public bool IsOpen
@@ -35,18 +36,18 @@ namespace ResourcesLibrary
                 {
                     return;
                 }
-                _toggle.IsChecked = value;
                 _content.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
+                _toggle.IsChecked = value;
                 SlideCompleted?.Invoke(value);
             }
         }
 
-        public void SetContent(UIElement content)
+        public void SetContent(object content)
         {
             _content.Content = content;
         }
 
-        public void RemoveContent(UIElement content)
+        public void RemoveContent(object content)
         {
             if (_content.Content == content)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the host's SharedUIComponent library: the visual-tree helper, with only the members
+// Stand-in for the host's SharedUI visual-tree helpers (CommonOperation), with only the members
 // that src/ calls.
 using System;
 using System.Windows;
@@ -6,14 +6,14 @@ using System.Windows.Media;
 
 namespace Cyrofen.FensaVik.SharedUI
 {
-    public static class CommonOperation
+    public static partial class CommonOperation
     {
-        /// <summary>The nearest element of the given type from the element up its visual parents, or null.</summary>
-        public static DependencyObject FindAncestor(Type type, DependencyObject element)
+        /// <summary>The element itself or its nearest visual parent of the given type; null if none.</summary>
+        public static DependencyObject FindAncestor(Type ancestorType, DependencyObject element)
         {
-            while (element != null && !type.IsInstanceOfType(element))
+            while (element != null && !ancestorType.IsInstanceOfType(element))
             {
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
+                element = VisualTreeHelper.GetParent(element);
             }
             return element;
         }
