@@ -270,7 +270,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
 
             FolderType folderType = FolderType.Videos;
-            // The TV importer is matched by name, as its class is not in every build of this base.
+            // Matched by name: TVImportPlugin may be out of the build while this base is in it.
             if (GetType().Name == "TVImportPlugin")
             {
                 folderType = FolderType.RecordedTV;

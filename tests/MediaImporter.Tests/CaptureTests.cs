@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.MediaImporter;
 using UnifiedDeviceIOLib;
 using Xunit;
@@ -26,6 +27,18 @@ namespace MediaImporter.Tests
 
             Assert.Null(model.GetVidoFormatClass(_ECaptureFormat._ECaptureFormat_MP4_VIDEO, true));
             Assert.Null(model.GetVidoFormatClass(_ECaptureFormat.LAST_CAPTURE_FORMAT, true));
+        }
+
+        [Fact]
+        public void BitRateFollowsTheQualityAndIsZeroForAnyOther()
+        {
+            // The plug-in's constructor needs the WPF runtime; the bit-rate rule does not.
+            var plugin = (CaptureImportPlugin)RuntimeHelpers.GetUninitializedObject(typeof(CaptureImportPlugin));
+
+            Assert.Equal(8000u, plugin.GetCaptureDeviceBitRate(CaptureQuality.High));
+            Assert.Equal(6000u, plugin.GetCaptureDeviceBitRate(CaptureQuality.Medium));
+            Assert.Equal(4000u, plugin.GetCaptureDeviceBitRate(CaptureQuality.Low));
+            Assert.Equal(0u, plugin.GetCaptureDeviceBitRate(CaptureQuality.NativeStreams));
         }
     }
 }
