@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using Cyrofen.FensaVik.PluginCommon;
 using Cyrofen.FensaVik.SharedUI;
-using Cyrofen.FensaVik.SharedUI.Controls;
 using ResourcesLibrary;
 
 namespace Cyrofen.FensaVik.MediaImporter

@@ -4,7 +4,7 @@ using UnifiedDeviceIOLib;
 
 namespace Cyrofen.FensaVik.DeviceIOWrapper
 {
-    public class ImportCaptureItem : ImportItem
+    public partial class ImportCaptureItem : ImportItem
     {
         public ImportCaptureItem(string fileName, _EFileMediaType mediaType, IAppService appService)
         {
