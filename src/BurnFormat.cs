@@ -10,6 +10,11 @@ namespace Cyrofen.FensaVik.MediaImporter
     {
         MPEG2 = 0,
         H_264 = 1,
-        NONE = 2
+        NONE = 2,
+        H264 = H_264,
+        DVD = MPEG2,
+        BurnFormat_AVCHD = H_264,
+        BurnFormat_BDMV = H_264,
+        VCD = 3
     }
 }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Cyrofen.FensaVik.DeviceIOWrapper;
-using Cyrofen.FensaVik.DeviceIOWrapper.EventArgs;
 namespace Cyrofen.FensaVik.MediaImporter
 {
     public partial class CreateVideoDiscPanel : UserControl

@@ -6,7 +6,7 @@ using System.Windows.Threading;
 using Cyrofen.FensaVik.Create.Authoring;
 using Cyrofen.FensaVik.Create.AuthoringCore;
 using Cyrofen.FensaVik.DeviceIOWrapper;
-using Cyrofen.FensaVik.UnifiedDeviceIOLib;
+using UnifiedDeviceIOLib;
 #endregion
 
 namespace Cyrofen.FensaVik.MediaImporter

@@ -14,10 +14,4 @@ namespace Cyrofen.FensaVik.Create.AuthoringCore
         public static readonly DependencyProperty CurrentSizeProperty =
             DependencyProperty.Register("CurrentSize", typeof(double), typeof(DiscCapacity), new PropertyMetadata(0.0));
     }
-
-    public class Burner
-    {
-        public string FriendlyName { get; set; }
-        public override string ToString() { return FriendlyName; }
-    }
 }
