@@ -15,7 +15,6 @@ using System.Threading;
 
 using Microsoft.Win32;
 
-using Cyrofen.FensaVik.MediaImporter.ImportSetting;
 using Cyrofen.FensaVik.Create.Authoring;             //for create disc
 using Cyrofen.FensaVik.Create.AuthoringCore;
 using Cyrofen.FensaVik.DeviceIOWrapper;                                       

@@ -10,7 +10,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             Height = height;
         }
 
-        public int Width { get; set; }
-        public int Height { get; set; }
+        public int Width;
+        public int Height;
     }
 }
