@@ -13,8 +13,6 @@ using Cyrofen.FensaVik.Core;
 using Cyrofen.FensaVik.Core.Win7Helper;
 using Cyrofen.FensaVik.Create.Authoring;
 using Cyrofen.FensaVik.Create.AuthoringCore;
-using Cyrofen.FensaVik.Core.FileManagement;
-using Cyrofen.FensaVik.Create.Authoring.ExternalProcess;
 using Cyrofen.FensaVik.PluginCommon;
 using ComVoiceOverLib;
 

@@ -138,9 +138,9 @@ namespace Cyrofen.FensaVik.PluginCommon
             finally { IsShowing = false; }
         }
 
-        public MessageBoxResult ShowCustomizeYesNo(string message, string yesText, string noText, MessageBoxButton button)
+        public MessageBoxResult ShowCustomizeYesNo(string yesText, string noText, string message, string caption)
         {
-            return Show(message, button);
+            return Show(message, MessageBoxButton.YesNo);
         }
 
         public void SetMessage(string message) { _message = message; }

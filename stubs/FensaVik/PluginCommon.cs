@@ -162,7 +162,7 @@ namespace Cyrofen.FensaVik.PluginCommon
         bool IsShowing { get; }
         MessageBoxResult Show(string message);
         MessageBoxResult Show(string message, MessageBoxButton button);
-        MessageBoxResult ShowCustomizeYesNo(string message, string yesText, string noText, MessageBoxButton button);
+        MessageBoxResult ShowCustomizeYesNo(string yesText, string noText, string message, string caption);
         void SetMessage(string message);
         void SetButtonState(MessageBoxButton button);
         void Close();
