@@ -1658,7 +1658,7 @@ namespace Cyrofen.FensaVik.MediaImporter
     {
       if (_CurrentPlayHandle != null)
       {
-        _CurrentPlayHandle.SetD3DImageBrush(_CaptureBaseView.CaptureD3DImage.Source);
+        _CurrentPlayHandle.SetD3DImageBrush(_CaptureBaseView.CaptureD3DImage);
       }
     }
 

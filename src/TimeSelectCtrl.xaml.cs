@@ -9,12 +9,6 @@ using System.Windows.Controls.Primitives;
 namespace Cyrofen.FensaVik.MediaImporter
 {
 	/// <summary>
-	/// Handler signature for ValueChanged; receives the parsed value, where 0 stands for an empty
-	/// box or one showing ZeroString.
-	/// </summary>
-	public delegate void ValueChangedEventHandler(int nValue);
-
-	/// <summary>
 	/// TimeSelectCtrl.xaml 的交互逻辑
 	/// </summary>
 	public partial class TimeSelectCtrl : UserControl

@@ -148,25 +148,37 @@ namespace Cyrofen.FensaVik.PluginCommon
         public void Close() { IsShowing = false; }
     }
 
-    /// <summary>The host's modal mask: it shows the content as the current view until closed.</summary>
+    /// <summary>
+    /// The host's modal mask: it shows the content as the current view and returns when Close is
+    /// called, with the value given to Close. The closing handler is for a dismiss by the user,
+    /// which this stand-in does not offer.
+    /// </summary>
     public class HostMaskDialog : IMaskDialog
     {
         private readonly HostAppService _host;
-        private object _previous;
+        private System.Windows.Threading.DispatcherFrame _frame;
+        private int _result;
 
         public HostMaskDialog(HostAppService host) { _host = host; }
 
-        public void ShowDialog(UIElement content, double width, double height)
+        public void ShowDialog(UIElement content, System.ComponentModel.CancelEventHandler closing, out int result)
         {
-            _previous = _host.CurrentView;
+            object previous = _host.CurrentView;
+            _result = 0;
             _host.Navigate(content);
+            _frame = new System.Windows.Threading.DispatcherFrame();
+            System.Windows.Threading.Dispatcher.PushFrame(_frame);
+            _frame = null;
+            _host.Navigate(previous);
+            result = _result;
         }
 
-        public void Close(UIElement content, bool result)
+        public void Close(bool result, int returnValue)
         {
-            if (_host.CurrentView == content)
+            if (_frame != null)
             {
-                _host.Navigate(_previous);
+                _result = returnValue;
+                _frame.Continue = false;
             }
         }
     }

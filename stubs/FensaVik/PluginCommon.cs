@@ -170,8 +170,8 @@ namespace Cyrofen.FensaVik.PluginCommon
 
     public interface IMaskDialog
     {
-        void ShowDialog(UIElement content, double width, double height);
-        void Close(UIElement content, bool result);
+        void ShowDialog(UIElement content, System.ComponentModel.CancelEventHandler closing, out int result);
+        void Close(bool result, int returnValue);
     }
 
     public interface IMediaOrganizer

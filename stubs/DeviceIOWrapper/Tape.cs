@@ -1,0 +1,61 @@
+// Stand-in for the host's DeviceIOWrapper library: the DV deck (MediaDVDevice), a scene found on its
+// tape (ImportTapeItem) and the device manager's tape members, with only the members that src/
+// calls. A device: no deck is listed unless one is given, the transport does not move (the deck
+// reads as stopped at time code zero), a scan finds no scene and the tape flags read false.
+using UnifiedDeviceIOLib;
+
+namespace Cyrofen.FensaVik.DeviceIOWrapper
+{
+    public delegate void EnumTapeItemEventHandler(ImportTapeItem tapeItem, _ETapeDeviceScanEventType lEventType, uint nMarkOut, string strDuration, int nDuration);
+
+    public class MediaDVDevice : MediaCaptureDevice
+    {
+    }
+
+    /// <summary>A scene of the tape: where it starts and ends (packed time codes) and how long it is.</summary>
+    public class ImportTapeItem : ImportItem
+    {
+        private string _durationString;
+
+        public uint MarkIn { get; set; }
+        public uint MarkOut { get; set; }
+        public int Duration { get; set; }
+
+        public string DurationString
+        {
+            get { return _durationString; }
+            set { _durationString = value; OnPropertyChanged("DurationString"); }
+        }
+    }
+
+    public partial class GGDeviceIOManager
+    {
+        /// <summary>Raised for each scene a scan finds; this stand-in's scan finds none.</summary>
+        public event EnumTapeItemEventHandler EnumTapeItemNotify;
+
+        public _ETapeDeviceControlMode GetTapeDeviceControlMode()
+        {
+            return _ETapeDeviceControlMode.ePLUGIN_TAPEDEVICE_CONTROLMODE_STOP;
+        }
+
+        public uint GetTapeDeviceControlStatus(_ETapeDeviceControlStatus status) { return 0; }
+        public void ExeCuteTapeDeviceControl(_ETapeDeviceExeAction action, uint time, int param) { }
+
+        /// <summary>The scan runs (IsEnuming) until it is stopped.</summary>
+        public void StartTapeDeviceQuickScan(IDeviceIODevice device, int scanSpeed, int scanPos)
+        {
+            IsEnuming = true;
+        }
+
+        public void StopTapeDeviceQuickScan(IDeviceIODevice device)
+        {
+            IsEnuming = false;
+        }
+
+        public bool Is16_9_DVTape(IDeviceIODevice device) { return false; }
+        public bool CanSplitByScene(IDeviceIODevice device) { return false; }
+        public void EnableTapeDeviceSplitByScene(IDeviceIODevice device, int enable) { }
+        public void IncludeTapeDeviceTimeCode(IDeviceIODevice device, int include) { }
+        public _ECapDevTimeBase GetDVHDVTimeBase() { return _ECapDevTimeBase._ECapDevTimeBase_input_clock; }
+    }
+}
