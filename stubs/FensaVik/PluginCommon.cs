@@ -162,7 +162,7 @@ namespace Cyrofen.FensaVik.PluginCommon
         bool IsShowing { get; }
         MessageBoxResult Show(string message);
         MessageBoxResult Show(string message, MessageBoxButton button);
-        MessageBoxResult ShowCustomizeYesNo(string message, string yesText, string noText, MessageBoxButton button);
+        MessageBoxResult ShowCustomizeYesNo(string yesText, string noText, string message, string caption);
         void SetMessage(string message);
         void SetButtonState(MessageBoxButton button);
         void Close();
@@ -170,8 +170,8 @@ namespace Cyrofen.FensaVik.PluginCommon
 
     public interface IMaskDialog
     {
-        void ShowDialog(UIElement content, double width, double height);
-        void Close(UIElement content, bool result);
+        void ShowDialog(UIElement content, System.ComponentModel.CancelEventHandler closing, out int result);
+        void Close(bool result, int returnValue);
     }
 
     public interface IMediaOrganizer
