@@ -4,10 +4,7 @@ using System.Windows.Controls;
 using Cyrofen.FensaVik.Core;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.SharedUI;
-using Cyrofen.FensaVik.SharedUI.EventAggregators;
-using Cyrofen.FensaVik.UnifiedDeviceIOService;
 using UnifiedDeviceIOLib;
-using uvMVC;
 namespace Cyrofen.FensaVik.MediaImporter
 {
     /// <summary>

@@ -16,6 +16,6 @@ namespace UnifiedDeviceIOLib
         _EDeviceType_DSC = 7,
         DEVICE_TYPE_DVHDV = 8,
         ECapAnalog = 9,
-        eDT_CapTVCard = 10,
+        eDT_CapTVCard = ECapAnalog,
     }
 }
