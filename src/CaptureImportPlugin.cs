@@ -270,8 +270,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
 
             FolderType folderType = FolderType.Videos;
-            // Matched by name: TVImportPlugin may be out of the build while this base is in it.
-            if (GetType().Name == "TVImportPlugin")
+            if (this is TVImportPlugin)
             {
                 folderType = FolderType.RecordedTV;
             }
