@@ -137,6 +137,12 @@ namespace MediaImporter.Tests
             {
                 Assert.Contains("X:", string.Format(ResourceLoader.LoadString(id), "X:"));
             }
+
+            var oemIds = Directory.GetFiles(src, "*.cs")
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"ResourceLoaderFJ\.LoadString\(\s*""([^""]+)""\s*\)"))
+                .Select(m => m.Groups[1].Value).Distinct().ToList();
+            Assert.NotEmpty(oemIds);
+            Assert.All(oemIds, id => Assert.False(string.IsNullOrWhiteSpace(ResourceLoaderFJ.LoadString(id)), id));
         }
     }
 }

@@ -88,23 +88,4 @@ namespace MediaImporter.Tests
             Assert.Equal(new[] { d, a }, ImportDVDHelper.FilterImportChapters(DVDType.Empty, selected, new System.Collections.Generic.List<uint> { 1 }));
         }
     }
-
-    public class ResourceLoaderFJTests
-    {
-        [Fact]
-        public void EveryOemIdThatSrcLoadsResolves()
-        {
-            DirectoryInfo root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(root.FullName, "src", "MediaImporter.csproj")))
-            {
-                root = root.Parent;
-            }
-            var ids = Directory.GetFiles(Path.Combine(root.FullName, "src"), "*.cs")
-                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"ResourceLoaderFJ\.LoadString\(\s*""([^""]+)""\s*\)"))
-                .Select(m => m.Groups[1].Value).Distinct().ToList();
-
-            Assert.NotEmpty(ids);
-            Assert.All(ids, id => Assert.False(string.IsNullOrWhiteSpace(ResourceLoaderFJ.LoadString(id)), id));
-        }
-    }
 }
