@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text.RegularExpressions;
 using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.MediaImporter;
 using Xunit;
