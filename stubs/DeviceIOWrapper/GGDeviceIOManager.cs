@@ -49,12 +49,6 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             DeviceAdded?.Invoke(device);
         }
 
-        public void RemoveDevice(MediaDevice device)
-        {
-            DeviceList.Remove(device);
-            DeviceRemoved?.Invoke(device);
-        }
-
         public void UnInitSpecificDevice(MediaDevice device) { }
 
         protected void RaiseImportMediaItemNotify(string filePath, short fileProgress, short progress, string importPath)

@@ -32,12 +32,6 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             ScannerAPClose?.Invoke(device);
         }
 
-        /// <summary>A page the scanner finished, as the scanning application reports it.</summary>
-        public void RaiseScannerScanCompleted(BitmapSource image, string filePath)
-        {
-            ScannerScanCompleted?.Invoke(image, filePath);
-        }
-
         /// <summary>
         /// Copies each scanned page into the folder, telling the progress per page, then reports
         /// the imported paths and whether all were imported.

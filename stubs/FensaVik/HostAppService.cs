@@ -235,7 +235,6 @@ namespace Cyrofen.FensaVik.PluginCommon
         public IEventList AllEventsList { get { return this; } }
         public IEnumerable DefaultView { get { return _events; } }
         public IEnumerable FilterView { get { return _events; } }
-        public ICollection<string> MonitoredFolders { get { return _monitored; } }
 
         public IMediaEvent GetMediaEvent(string folder)
         {
@@ -312,7 +311,6 @@ namespace Cyrofen.FensaVik.PluginCommon
     {
         private readonly HostMediaLibrary _library;
         private readonly List<HostMediaItem> _items = new List<HostMediaItem>();
-        private int _updating;
 
         public HostMediaEvent(HostMediaLibrary library, string folder)
         {
@@ -327,7 +325,6 @@ namespace Cyrofen.FensaVik.PluginCommon
         public EventMode EventMode { get; set; }
         public EventState EventState { get; set; }
         public IEnumerable<HostMediaItem> Items { get { return _items; } }
-        public bool IsUpdating { get { return _updating > 0; } }
 
         internal HostMediaItem Add(string path)
         {
@@ -353,8 +350,9 @@ namespace Cyrofen.FensaVik.PluginCommon
         }
 
         public void RemoveMediaItem(IMediaItem item) { _items.Remove(item as HostMediaItem); }
-        public void BeginElementUpdate() { _updating++; }
-        public void EndElementUpdate() { _updating--; }
+        /// <summary>The in-memory event sends no change notices, so there is nothing to batch.</summary>
+        public void BeginElementUpdate() { }
+        public void EndElementUpdate() { }
         public override string ToString() { return EventName; }
     }
 
