@@ -1,6 +1,6 @@
 // Stand-in for the host's DeviceIOWrapper library: the audio CD drive and the manager's track
-// listing and rip. The drive is a plain stand-in: none is listed unless one is given to the
-// manager (AddDevice); its disc lists no track, and a rip writes no file.
+// listing and rip. The drive is a plain stand-in: none is listed (the device list starts empty);
+// its disc lists no track, and a rip writes no file.
 using System.Collections.Generic;
 using UnifiedDeviceIOLib;
 

@@ -21,13 +21,11 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
     /// <summary>The device layer's side of a folder or drive.</summary>
     public class FileDeviceIODevice : IDeviceIODevice
     {
-        public FileDeviceIODevice(string deviceName, string rootPath)
+        public FileDeviceIODevice(string rootPath)
         {
-            DeviceName = deviceName;
             RootPath = rootPath;
         }
 
-        public string DeviceName { get; private set; }
         public string RootPath { get; private set; }
     }
 
@@ -42,7 +40,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             RootPath = rootPath;
             DeviceType = deviceType;
             DeviceCategory = (uint)_EDeviceCategory.eDEVCAT_FILE;
-            DeviceIODevice = new FileDeviceIODevice(deviceName, rootPath);
+            DeviceIODevice = new FileDeviceIODevice(rootPath);
         }
 
         public string RootPath { get; private set; }

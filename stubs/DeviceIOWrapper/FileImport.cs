@@ -5,6 +5,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using UnifiedDeviceIOLib;
 
 namespace Cyrofen.FensaVik.DeviceIOWrapper
@@ -46,10 +47,15 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         public event GetDVDThumbnailReadyEventHandler GetDVDThumbnailReadyNotify;
         public event VoidDelegate PlayEndNotify;
 
-        /// <summary>No disc can be read here: the listing fails at once (the disc is not protected).</summary>
+        /// <summary>
+        /// No disc can be read here: the listing fails (the disc is not protected), told from a
+        /// worker thread once the call has returned, as the device layer tells it.
+        /// </summary>
         public void EnumDVDDeviceObjects(IDeviceIODevice device, bool bAVCHD, bool bBDMV, bool bAVCREC, bool bBDAV)
         {
-            EnumDVDFailed?.Invoke(_EDVDDevProtectionType.eDVD_DEV_DISC_PROTECTION_NOT_PROTECTED);
+            Thread thread = new Thread(() => EnumDVDFailed?.Invoke(_EDVDDevProtectionType.eDVD_DEV_DISC_PROTECTION_NOT_PROTECTED));
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         /// <summary>A folder is a video disc's when it holds a VIDEO_TS or BDMV folder.</summary>

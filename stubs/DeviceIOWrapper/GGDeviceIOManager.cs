@@ -42,13 +42,6 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         public void SetStopImportFlag() { StopImport = true; }
         public void StopCreateImage() { }
 
-        /// <summary>A device is added to the list and the listeners told, as on device arrival.</summary>
-        public void AddDevice(MediaDevice device)
-        {
-            DeviceList.Add(device);
-            DeviceAdded?.Invoke(device);
-        }
-
         public void UnInitSpecificDevice(MediaDevice device) { }
 
         protected void RaiseImportMediaItemNotify(string filePath, short fileProgress, short progress, string importPath)

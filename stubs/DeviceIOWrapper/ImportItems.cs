@@ -105,12 +105,10 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
     {
         public ImportScannerItem(BitmapSource image, string filePath)
         {
-            Image = image;
             FilePath = filePath;
             Thumbnail = image;
         }
 
-        public BitmapSource Image { get; private set; }
         public string FilePath { get; private set; }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the host's DeviceIOWrapper library: the scanner. The device is a plain stand-in: no
-// scanner is listed unless one is given to the manager (AddDevice). Its own scanning application
+// scanner is listed (the device list starts empty). Its own scanning application
 // is not there, so a scan opens nothing and reports the application closed. Scanned pages that
 // exist as files are copied into the import folder with System.IO.
 using System;

@@ -1,13 +1,15 @@
 // Stand-in for the host program's application service. The host itself is not rebuilt: this plain
 // stand-in runs a plug-in's lifecycle, navigates by handing the view to whoever shows it (the
-// Navigated event), runs ExecuteExternalPlugin (initialize, execute, then the callbacks when the
-// plug-in closes or aborts), and keeps an in-memory media library and registry values.
+// Navigated event), runs ExecuteExternalPlugin (hands the items on as the plug-in's TargetMediaBases,
+// initializes, executes, then calls back when the plug-in closes or aborts), and keeps an in-memory
+// media library, which takes changes from any thread, and registry values.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using Cyrofen.FensaVik.Core;
 using Microsoft.Win32;
@@ -85,6 +87,7 @@ namespace Cyrofen.FensaVik.PluginCommon
                 aborted = (s, e) => { basePlugin.Closed -= closed; basePlugin.Aborted -= aborted; abortCallback?.Invoke(plugin); };
                 basePlugin.Closed += closed;
                 basePlugin.Aborted += aborted;
+                basePlugin.TargetMediaBases = items as IList;
             }
             if (plugin.Initialize(this))
             {
@@ -95,9 +98,8 @@ namespace Cyrofen.FensaVik.PluginCommon
 
     public class HostBusyCursor : IBusyCursor
     {
-        public bool IsShowing { get; private set; }
-        public void Show() { IsShowing = true; }
-        public void Close() { IsShowing = false; }
+        public void Show() { }
+        public void Close() { }
     }
 
     public class HostHeaderController : IHeaderController
@@ -232,9 +234,20 @@ namespace Cyrofen.FensaVik.PluginCommon
         private readonly HashSet<string> _monitored = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private int _nextId = 1;
 
+        private SynchronizationContext _viewContext;
+
         public IEventList AllEventsList { get { return this; } }
         public IEnumerable DefaultView { get { return _events; } }
-        public IEnumerable FilterView { get { return _events; } }
+
+        /// <summary>The list a view binds: the thread that reads it is the one that shows it.</summary>
+        public IEnumerable FilterView
+        {
+            get
+            {
+                _viewContext = SynchronizationContext.Current ?? _viewContext;
+                return _events;
+            }
+        }
 
         public IMediaEvent GetMediaEvent(string folder)
         {
@@ -253,43 +266,21 @@ namespace Cyrofen.FensaVik.PluginCommon
             {
                 return false;
             }
-            _events.Add(e);
+            // The library takes events from any thread; a bound list changes on its view's thread.
+            if (_viewContext != null)
+            {
+                _viewContext.Send(_ => _events.Add(e), null);
+            }
+            else
+            {
+                _events.Add(e);
+            }
             return true;
         }
 
         public IMediaItem GetMediaItem(string path)
         {
             return _events.SelectMany(e => e.Items).FirstOrDefault(i => SamePath(i.Uri, path));
-        }
-
-        public IMediaItem CreateMediaItem(string path)
-        {
-            IMediaItem item = GetMediaItem(path);
-            if (item != null)
-            {
-                return item;
-            }
-            string folder = Path.GetDirectoryName(path);
-            HostMediaEvent owner = (HostMediaEvent)GetMediaEvent(folder);
-            if (owner == null)
-            {
-                owner = new HostMediaEvent(this, folder);
-                _events.Add(owner);
-            }
-            return owner.Add(path);
-        }
-
-        public bool IsMediaItemDuplicated(string path)
-        {
-            string name = Path.GetFileName(path);
-            return _events.SelectMany(e => e.Items).Any(i => string.Equals(Path.GetFileName(i.Uri), name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public bool IsMediaItemDuplicated(string path, long fileSize, string lastWriteTime)
-        {
-            string name = Path.GetFileName(path);
-            return _events.SelectMany(e => e.Items).Any(i =>
-                string.Equals(Path.GetFileName(i.Uri), name, StringComparison.OrdinalIgnoreCase) && i.FileSize == fileSize);
         }
 
         public void MonitorFolder(string folder) { _monitored.Add(folder); }

@@ -210,9 +210,6 @@ namespace Cyrofen.FensaVik.PluginCommon
         IMediaEvent CreateEvent(string folder);
         bool AddEvent(IMediaEvent mediaEvent);
         IMediaItem GetMediaItem(string path);
-        IMediaItem CreateMediaItem(string path);
-        bool IsMediaItemDuplicated(string path);
-        bool IsMediaItemDuplicated(string path, long fileSize, string lastWriteTime);
         void MonitorFolder(string folder);
         void UnMonitorFolder(string folder);
     }
@@ -255,7 +252,6 @@ namespace Cyrofen.FensaVik.PluginCommon
         public event EventHandler Aborted;
 
         public string Title { get { return _title; } }
-        public string Description { get { return _description; } }
         public ImageSource Thumbnail { get { return _thumbnail; } }
         public IDictionary<string, object> Properties { get { return _properties; } }
         public bool CanAbort { get; set; }

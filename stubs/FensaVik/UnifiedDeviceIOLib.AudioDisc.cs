@@ -21,13 +21,6 @@ namespace UnifiedDeviceIOLib
 
     public class DeviceIORipCDDevice : IDeviceIODevice
     {
-        public DeviceIORipCDDevice(string deviceName)
-        {
-            DeviceName = deviceName;
-        }
-
-        public string DeviceName { get; private set; }
-
         /// <summary>Raised when a CD-Text or FreeDB lookup ends.</summary>
         public event NotifyUpdateAlbumInfoEventHandler NotifyUpdateAlbumInfo;
 

@@ -15,7 +15,6 @@ namespace UnifiedDeviceIOLib
     /// <summary>A device as the device layer exposes it.</summary>
     public interface IDeviceIODevice
     {
-        string DeviceName { get; }
     }
 
     /// <summary>A title or chapter on a video disc.</summary>

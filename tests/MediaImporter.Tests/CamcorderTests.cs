@@ -32,7 +32,7 @@ namespace MediaImporter.Tests
             typeof(MediaItemImportPlugin).GetField("_MediaItemImportViewModel", Any).SetValue(plugin, viewModel);
 
             var drive = new MediaFileDevice("Drive", "/", _EDeviceType._EDeviceType_Disk);
-            var camcorder = new MediaCamcorderDevice { DeviceCategory = (uint)(_EDeviceCategory._EDeviceCategory_Camcorder | _EDeviceCategory.eDEVCAT_FILE) };
+            var camcorder = new MediaDevice { DeviceCategory = (uint)(_EDeviceCategory._EDeviceCategory_Camcorder | _EDeviceCategory.eDEVCAT_FILE) };
             List<MediaDevice> detected = GGDeviceIOManager.GetInstance().DeviceList;
             detected.Add(drive);
             detected.Add(camcorder);
