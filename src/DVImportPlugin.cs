@@ -1184,6 +1184,9 @@ namespace Cyrofen.FensaVik.MediaImporter
         _ImportingPlugin.SetImportDatas(this.ImportDeviceDataModel.SelectedMediaItemList);
 
         _appService.ExecuteExternalPlugin(_ImportingPlugin as IMediaPlugin, ExecutePurpose.Import, null, AbortCallback, CompleteCallback);
+
+        GGDeviceIOManager.GetInstance().ImportTapeItems(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice,
+            this.ImportDeviceDataModel.SelectedMediaItemList, this.ImportDeviceDataModel.ImportFolder);
       }
       else
       {

@@ -1,7 +1,10 @@
 // Stand-in for the host's DeviceIOWrapper library: the DV deck (MediaDVDevice), a scene found on its
 // tape (ImportTapeItem) and the device manager's tape members, with only the members that src/
 // calls. A device: no deck is listed unless one is given, the transport does not move (the deck
-// reads as stopped at time code zero), a scan finds no scene and the tape flags read false.
+// reads as stopped at time code zero), a scan finds no scene, the tape flags read false and an
+// import records no scene.
+using System.Collections.Generic;
+using System.Threading;
 using UnifiedDeviceIOLib;
 
 namespace Cyrofen.FensaVik.DeviceIOWrapper
@@ -50,6 +53,30 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         public void StopTapeDeviceQuickScan(IDeviceIODevice device)
         {
             IsEnuming = false;
+        }
+
+        /// <summary>
+        /// Records the scenes, in the order given, into the folder in the capture format and quality
+        /// set on the deck. On a worker thread each scene is told by its index as the deck reaches it;
+        /// no scene is recorded here, so the import reports no file, and all imported only when no
+        /// scene was asked for.
+        /// </summary>
+        public void ImportTapeItems(IDeviceIODevice device, List<ImportItem> items, string folder)
+        {
+            int count = items.Count;
+            IsImporting = true;
+            StopImport = false;
+            Thread thread = new Thread(() =>
+            {
+                for (int i = 0; i < count && !StopImport; i++)
+                {
+                    ImportTapeItemNotify?.Invoke((uint)i, 0, (short)(i * 100 / count), string.Empty);
+                }
+                IsImporting = false;
+                RaiseImportCompleted(new object[] { new List<string>(), count == 0 });
+            });
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public bool Is16_9_DVTape(IDeviceIODevice device) { return false; }
