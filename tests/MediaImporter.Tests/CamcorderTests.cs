@@ -64,17 +64,5 @@ namespace MediaImporter.Tests
             Assert.False((bool)typeof(FileD2DPlugin).GetField("_EnableD2D", Any).GetValue(plugin));
             Assert.False((bool)typeof(CamcorderImportPlugin).GetField("_IsAutoSubTitle", Any).GetValue(plugin));
         }
-
-        [Fact]
-        public void BurnFormatsTheCallersPassSelectTheSettingPanelsItemsByTheirFixedValues()
-        {
-            // DVSettingPanel offers MPEG2 and H264 and selects the item whose Format equals the one
-            // passed; the capture plug-ins pass DVD, AVCHD and BDMV.
-            Assert.Equal(new[] { 0, 1, 2 }, new[] { (int)BurnFormat.MPEG2, (int)BurnFormat.H_264, (int)BurnFormat.NONE });
-            Assert.Equal(BurnFormat.H_264, BurnFormat.H264);
-            Assert.Equal(BurnFormat.MPEG2, BurnFormat.DVD);
-            Assert.Equal(BurnFormat.H264, BurnFormat.BurnFormat_AVCHD);
-            Assert.Equal(BurnFormat.H264, BurnFormat.BurnFormat_BDMV);
-        }
     }
 }

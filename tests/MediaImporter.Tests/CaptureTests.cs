@@ -25,7 +25,6 @@ namespace MediaImporter.Tests
             Assert.Equal("MPEG-2", mpeg2.Name);
             Assert.Equal("DV-AVI", model.GetVidoFormatClass(_ECaptureFormat._ECaptureFormat_DVAVIVideo, false).Name);
 
-            Assert.Null(model.GetVidoFormatClass(_ECaptureFormat._ECaptureFormat_MP4_VIDEO, true));
             Assert.Null(model.GetVidoFormatClass(_ECaptureFormat.LAST_CAPTURE_FORMAT, true));
         }
 

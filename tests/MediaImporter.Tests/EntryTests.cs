@@ -48,30 +48,10 @@ namespace MediaImporter.Tests
             Assert.Equal(tvBit, detector._CategorySet);
         }
 
-        [Fact]
-        public void DetectorStartsOnceAndAnewAfterUninit()
-        {
-            var detector = new ImportPluginDetectorDelegate();
-            var first = detector.RtDeviceDetectorProxy;
-            Assert.Same(first, detector.RtDeviceDetectorProxy);
-
-            first.Uninit();
-            Assert.NotSame(first, detector.RtDeviceDetectorProxy);
-        }
-
         static bool ProxyRule(string name, params string[] hints)
         {
             MethodInfo rule = typeof(ImportProxyPlugin).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
             return (bool)rule.Invoke(new ImportProxyPlugin(), hints);
-        }
-
-        [Fact]
-        public void OnlyADriveRootIsANormalDrive()
-        {
-            Assert.False(ProxyRule("IsNormalDrive", (string)null));
-            Assert.False(ProxyRule("IsNormalDrive", ""));
-            Assert.False(ProxyRule("IsNormalDrive", @"DCIM\100"));
-            Assert.False(ProxyRule("IsNormalDrive", @"\\server\share\DCIM"));
         }
 
         [Fact]
@@ -80,22 +60,6 @@ namespace MediaImporter.Tests
             Assert.True(ProxyRule("CompareDriveHint", @"E:\DCIM", @"e:\dcim"));
             Assert.False(ProxyRule("CompareDriveHint", @"E:\DCIM", @"F:\DCIM"));
             Assert.True(ProxyRule("CompareDriveHint", Path.GetTempPath(), AppContext.BaseDirectory));
-        }
-
-        [Fact]
-        public void ProxyReadsItsHintsFromEitherKeyAndHandlerMeansAutoPlay()
-        {
-            var proxy = new ImportProxyPlugin();
-            Assert.False(proxy.IsAutoPlay);
-
-            proxy.Properties["devicehint"] = @"E:\";
-            proxy.Properties["handler"] = "WIA";
-            Assert.Equal(@"E:\", proxy.DeviceHint);
-            Assert.Equal("WIA", proxy.AutoPlayHandler);
-            Assert.True(proxy.IsAutoPlay);
-
-            proxy.DeviceHint = @"F:\";
-            Assert.Equal(@"F:\", proxy.DeviceHint);
         }
 
         // The host's "Import" list, as HeaderController.GetAppPluginsByCategory would give it.

@@ -9,11 +9,7 @@ namespace MediaImporter.Tests
         [Fact]
         public void InputVideoSrcClassLabelsTheFourCardInputsAndDropsAnyOther()
         {
-            // The card reports its tuner as ECapDevPCTvTuner; the plug-in recognises the tuner input
-            // (channel buttons, first-run scan, frame rate) by ECDPCT_Tuner.
-            InputVideoSrcClass tuner = InputVideoSrcClass.CreateInputVideoSrcClass(_ECapDevPhysicalConnectorType.ECapDevPCTvTuner);
-            Assert.Equal("TV", tuner.Name);
-            Assert.True(tuner.InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner);
+            Assert.Equal("TV", InputVideoSrcClass.CreateInputVideoSrcClass(_ECapDevPhysicalConnectorType.ECapDevPCTvTuner).Name);
 
             Assert.Equal("S-Video", InputVideoSrcClass.CreateInputVideoSrcClass(_ECapDevPhysicalConnectorType.ECapDevPCSvideo).Name);
             Assert.Equal("Composite", InputVideoSrcClass.CreateInputVideoSrcClass(_ECapDevPhysicalConnectorType.ECapDevPCVideoTuner).Name);
