@@ -1,23 +1,22 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using Cyrofen.FensaVik.PluginCommon;
 
 namespace Cyrofen.FensaVik.MediaImporter
 {
     /// <summary>
-    /// The import page's entries: one instance of each importer of this assembly, that is of each
-    /// DeviceImportPlugin class marked [PluginInfo("Import")].
+    /// The import page's entries: one instance of each importer that the page has an icon for
+    /// (Resources/Images/ImportFrom*.png). The base classes FileBaseDevicePlugin and
+    /// USBBaseDevicePlugin and the OEM VideoImportPlugin are not listed.
     /// </summary>
     public class MediaImporterDataModel
     {
         public MediaImporterDataModel()
         {
-            EntryPoints = typeof(MediaImporterDataModel).Assembly.GetTypes()
-                .Where(t => typeof(DeviceImportPlugin).IsAssignableFrom(t) && !t.IsAbstract
-                    && t.GetCustomAttributes(typeof(PluginInfoAttribute), false).Cast<PluginInfoAttribute>().Any(a => a.Category == "Import"))
-                .Select(t => (DeviceImportPlugin)Activator.CreateInstance(t))
-                .ToList();
+            EntryPoints = new List<DeviceImportPlugin>
+            {
+                new ScannerImportPlugin(), new MediaItemImportPlugin(), new DSCImportPlugin(), new MobileImportPlugin(),
+                new CamcorderImportPlugin(), new DVDImportPlugin(), new AudioDiscImportPlugin(), new WebcamImportPlugin(),
+                new DVImportPlugin(), new TVImportPlugin()
+            };
         }
 
         public IList<DeviceImportPlugin> EntryPoints { get; private set; }
