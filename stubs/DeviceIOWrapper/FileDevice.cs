@@ -8,7 +8,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Cyrofen.FensaVik.SharedUI;
@@ -145,9 +144,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             string folder = folderPath ?? (fileDevice == null ? null : fileDevice.RootPath);
             StopEnum = false;
             IsEnuming = true;
-            Thread thread = new Thread(() => EnumFiles(folder, nSearchSubFolder == 1, fileObjectEnumFilter));
-            thread.IsBackground = true;
-            thread.Start();
+            StartWorker(() => EnumFiles(folder, nSearchSubFolder == 1, fileObjectEnumFilter));
         }
 
         private void EnumFiles(string folder, bool bRecursive, _EFileObjectEnumFilter filter)
@@ -226,9 +223,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             }
             StopImport = false;
             IsImporting = true;
-            Thread thread = new Thread(() => CopyFiles(jobs));
-            thread.IsBackground = true;
-            thread.Start();
+            StartWorker(() => CopyFiles(jobs));
         }
 
         private void CopyFiles(List<KeyValuePair<string, List<ImportFileItem>>> jobs)

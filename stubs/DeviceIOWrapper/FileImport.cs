@@ -5,7 +5,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using UnifiedDeviceIOLib;
 
 namespace Cyrofen.FensaVik.DeviceIOWrapper
@@ -53,9 +52,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
         /// </summary>
         public void EnumDVDDeviceObjects(IDeviceIODevice device, bool bAVCHD, bool bBDMV, bool bAVCREC, bool bBDAV)
         {
-            Thread thread = new Thread(() => EnumDVDFailed?.Invoke(_EDVDDevProtectionType.eDVD_DEV_DISC_PROTECTION_NOT_PROTECTED));
-            thread.IsBackground = true;
-            thread.Start();
+            StartWorker(() => EnumDVDFailed?.Invoke(_EDVDDevProtectionType.eDVD_DEV_DISC_PROTECTION_NOT_PROTECTED));
         }
 
         /// <summary>A folder is a video disc's when it holds a VIDEO_TS or BDMV folder.</summary>

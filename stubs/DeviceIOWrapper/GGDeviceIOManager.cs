@@ -44,6 +44,12 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
 
         public void UnInitSpecificDevice(MediaDevice device) { }
 
+        /// <summary>The device layer does its work and tells its events on a thread of its own.</summary>
+        protected static void StartWorker(System.Threading.ThreadStart work)
+        {
+            new System.Threading.Thread(work) { IsBackground = true }.Start();
+        }
+
         protected void RaiseImportMediaItemNotify(string filePath, short fileProgress, short progress, string importPath)
         {
             ImportMediaItemNotify?.Invoke(filePath, fileProgress, progress, importPath);

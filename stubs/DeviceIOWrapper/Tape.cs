@@ -3,7 +3,6 @@
 // calls. A device: no deck is listed, the transport does not move (the deck reads as stopped at
 // time code zero), a scan finds no scene, the tape flags read false and an import records no scene.
 using System.Collections.Generic;
-using System.Threading;
 using UnifiedDeviceIOLib;
 
 namespace Cyrofen.FensaVik.DeviceIOWrapper
@@ -65,7 +64,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
             int count = items.Count;
             IsImporting = true;
             StopImport = false;
-            Thread thread = new Thread(() =>
+            StartWorker(() =>
             {
                 for (int i = 0; i < count && !StopImport; i++)
                 {
@@ -74,8 +73,6 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
                 IsImporting = false;
                 RaiseImportCompleted(new object[] { new List<string>(), count == 0 });
             });
-            thread.IsBackground = true;
-            thread.Start();
         }
 
         public bool Is16_9_DVTape(IDeviceIODevice device) { return false; }
