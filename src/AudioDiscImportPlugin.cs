@@ -465,7 +465,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                     }
                 }
 
-                if (cDDevice.GetCodecCount() > 0)
+                if (cDDevice != null && cDDevice.GetCodecCount() > 0)
                 {
                     int seletedIndex = -1;
 

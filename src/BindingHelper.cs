@@ -16,6 +16,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 			b.Source = bindingInfo.Source;
 			b.Mode = bindingInfo.BindingMode;
 			b.Converter = bindingInfo.Converter;
+			b.ConverterParameter = bindingInfo.Parameter;
 			bindingInfo.Target.SetBinding(bindingInfo.DP, b);
 		}
 

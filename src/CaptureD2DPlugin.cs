@@ -329,13 +329,19 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 Trace.WriteLine("new D2DHelper","D2DDevice");
                 _D2DHelper = new Direct2DiscHelper(this);
-                // If creating the helper throws, the error is shown and setup goes on, with
-                // _D2DHelper possibly null.
                 _D2DHelper.InstallD2DMiscSetting(55);
             }
             catch (Exception ex)
             {
                 ImportHelper.ShowExceptionMessage(ex, "Install D2DHelper MiscSetting Error", "[MediaImporter][CaptureD2DPlugin][InstallPluginMiscSetting]");
+            }
+            // If the helper or its data model could not be set up, the error was shown and the
+            // plugin goes on without a disc target.
+            if (D2DDataModel == null)
+            {
+                _EnableD2D = false;
+                _CaptureBaseView.NewEventPanel.Mode &= ~NewEventPanelMode.ToDevice;
+                return;
             }
 
             _CaptureBaseView.NewEventPanel.Mode |= NewEventPanelMode.ToDevice;
@@ -720,13 +726,13 @@ namespace Cyrofen.FensaVik.MediaImporter
                         MessageBoxResult dr;
                         dr = _appService.MessageBox.Show(ResourceLoader.LoadString("IMPORTER_WARNING_ERASE"), MessageBoxButton.YesNo);
                         _MessageShowed = false;
-                        // Only an explicit No ejects; any other result, including the box being
-                        // closed by another event, confirms the erase.
+                        // Only an explicit No ejects and only an explicit Yes confirms the erase; a
+                        // box closed by another event does neither.
                         if (dr == MessageBoxResult.No)
                         {
                             CoreDataModel.burners.EjectActiveBurner();
                         }
-                        else
+                        else if (dr == MessageBoxResult.Yes)
                         {
                             D2DDataModel.EraseConfirmed = true;
                         }

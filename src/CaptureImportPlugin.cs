@@ -509,6 +509,10 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private Object CaptureDeviceImportPlugin_CaptureVideoNotify2(Object[] objectArray)
         {
+            // The view may already be gone if a queued notification arrives after OnCleanup.
+            if (_CaptureBaseView == null)
+                return null;
+
             // This first progress callback re-enables the controls that CaptureBT_Click left
             // disabled.
             _CaptureBaseView.ManualModeGrid.IsEnabled = true;

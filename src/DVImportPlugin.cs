@@ -221,7 +221,7 @@ namespace Cyrofen.FensaVik.MediaImporter
     /// <summary>
     /// Records the choice before closing the mask dialog, because ShowFullTapeSettingPanel reads it
     /// after ShowDialog returns. Standard play keeps quality index 0. The other option uses index 1
-    /// and sets the capture duration to 90.
+    /// and sets the capture duration to 90 minutes.
     /// </summary>
     private void CloseFullTapeSettingPanel(bool bCapture)
     {
@@ -237,7 +237,8 @@ namespace Cyrofen.FensaVik.MediaImporter
         else
         {
           _DVSettingPanel.QuailtyComboBox.SelectedIndex = 1;
-          D2DDataModel.changeCaptureDuration(90);
+          // The duration is in seconds: long play gives 90 minutes.
+          D2DDataModel.changeCaptureDuration(90 * 60);
         }
       }
     }
@@ -255,7 +256,7 @@ namespace Cyrofen.FensaVik.MediaImporter
       {
         if (!PreCheckingForD2D())
         {
-          _appService.MessageBox.Show(ResourceLoader.LoadString("IMPORTER_WARNING_WORKINGSPCE"));
+          // The precheck has already shown the working-space warning.
           return false;
         }
 
@@ -1865,6 +1866,11 @@ namespace Cyrofen.FensaVik.MediaImporter
       EnableCaptureControls(captureDevice != null && captureDevice.OpenDeviceSuccess );
 
       ChangeDVOperationMode(_DVImportViewModel.IsHDV ? DVOperationMode.Manual : DVOperationMode.Auto);
+      // The monitor runs in Manual mode only; a mode that was already Auto left it running.
+      if (_DVOperationMode == DVOperationMode.Auto)
+      {
+        DVStopMonitor();
+      }
       D2DSetActiveDevice(captureDevice);
 
       captureDevice = null;

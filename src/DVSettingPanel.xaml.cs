@@ -28,7 +28,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             // switch resets the aspect ratio to 4:3.
             ScanPosStack.Visibility = ScanSpeedStack.Visibility = bIsAutoScanMode ? Visibility.Visible : Visibility.Collapsed;
             Ratio4_3RadioButton.IsChecked = true;
-            ScanStartPosComboBox.IsEnabled =ScanStartPosComboBox.IsEnabled= bIsAutoScanMode;
+            ScanStartPosComboBox.IsEnabled =ScanSpeedComboBox.IsEnabled= bIsAutoScanMode;
         }
         /// <summary>
         /// show burn format or video if the current mode is set to event file re-encode or burn to disc

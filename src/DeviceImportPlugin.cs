@@ -157,21 +157,28 @@ namespace Cyrofen.FensaVik.MediaImporter
                         // Keeps each event folder once, so a folder is monitored once however many
                         // files it received.
                         List<string> unMonitorFolderList = new List<string>();//No duplicate Folder
-                        Action action = null;
                         for (int i = 0; i < n; i++)
                         {
                             string strPath = importItemsList[i];
-                            string folder = AddItemToMLESync(strPath);
+                            string folder = string.Empty;
+                            try
+                            {
+                                folder = AddItemToMLESync(strPath);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failure on one file is traced, and the rest still go through.
+                                System.Diagnostics.Trace.WriteLine(string.Format("Add {0} to the library failed: {1}", strPath, ex.Message));
+                            }
                             if (!unMonitorFolderList.Contains(folder))
                             {
                                 unMonitorFolderList.Add(folder);
                             }
-                            // The lambda is created once and reused, and it captures the loop
-                            // variable i itself rather than a copy, so each queued update reads i
-                            // when it runs on the UI thread; the progress value is (i + 1) * 100 /
-                            // n in integer math, e.g. 3 of 8 files gives 37.
+                            // Each queued update carries the progress of its own file, (i + 1) *
+                            // 100 / n in integer math, e.g. 3 of 8 files gives 37.
+                            int progress = (i + 1) * 100 / n;
                             Application.Current.Dispatcher.BeginInvoke(
-                                action ?? (action = () => _AddImportItemToMLEPanel.AddProgress.Value = (i + 1) * 100 / n),
+                                new Action(() => _AddImportItemToMLEPanel.AddProgress.Value = progress),
                                 DispatcherPriority.Send, null);
                         }
 
@@ -219,8 +226,8 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
             catch (Exception ex)
             {
-                // Any failure on the worker thread is only traced, so neither the finishing step
-                // nor AddToMLEFinishedEvent runs and the OK button stays disabled.
+                // Any other failure on the worker thread is only traced, so neither the finishing
+                // step nor AddToMLEFinishedEvent runs and the OK button stays disabled.
                 System.Diagnostics.Trace.WriteLine(string.Format("Debug for bug 115648, exception message is {0}", ex.ToString()));
             }
         }
@@ -425,7 +432,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         /// <summary>
         /// Returns the folder itself when it is already an event, else its parent when that is an
-        /// event, else empty. A root path gives a null parent and would throw here.
+        /// event, else empty. A root path has no parent, so only the folder itself is looked up.
         /// </summary>
         protected string GetUnMonitorFolder(string strImportFolder)
         {
@@ -433,7 +440,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 return string.Empty;
             IMediaEvent eventFolderItem = _appService.MediaLibrary.GetMediaEvent(strImportFolder);
             DirectoryInfo di = Directory.GetParent(strImportFolder);
-            IMediaEvent eventParentFolderItem = _appService.MediaLibrary.GetMediaEvent(di.FullName);
+            IMediaEvent eventParentFolderItem = di == null ? null : _appService.MediaLibrary.GetMediaEvent(di.FullName);
             string UnMonitorFolder = string.Empty;
             if (null != eventFolderItem)
             {

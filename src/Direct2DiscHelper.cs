@@ -175,8 +175,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
 
         /// <summary>
-        /// If the data model cannot be built, the error is shown but the view and view model are
-        /// still created with whatever _d2dDataModel holds.
+        /// If the data model cannot be built, the error is shown and nothing more is set up, so
+        /// D2DDataModel stays null.
         /// </summary>
         public void InstallD2DMiscSetting(int supportFormat)
         {
@@ -193,6 +193,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 ImportHelper.ShowExceptionMessage(e, "Install D2DMiscSetting Error",
                     "[MediaImporter][Direct2DiscHelper][InstallD2DMiscSetting]");
+                return;
             }
 
             System.Diagnostics.Trace.WriteLine("new D2DSettingView", "D2DDevice");

@@ -414,8 +414,6 @@ namespace Cyrofen.FensaVik.MediaImporter
          try
          {
             System.Diagnostics.Trace.WriteLine("new D2DHelper", "D2DDevice");
-            // If construction fails, the exception is shown and the method carries on, so the
-            // calls below still use D2DDataModel and can hit null.
             _D2DHelper = new Direct2DiscHelper(this);
             // The value 21 is passed through to the helper unchanged.
             _D2DHelper.InstallD2DMiscSetting(21);
@@ -423,6 +421,14 @@ namespace Cyrofen.FensaVik.MediaImporter
          catch (Exception ex) 
          { 
             ImportHelper.ShowExceptionMessage(ex,"Install D2DHelper MiscSetting Error","[MediaImporter][FileD2DPlugin][InstallPluginMiscSetting]"); 
+         }
+         // If the helper or its data model could not be set up, the error was shown and the
+         // plugin goes on without a disc target.
+         if (D2DDataModel == null)
+         {
+            _EnableD2D = false;
+            _MediaItemImportView.NewEventPanel.Mode &= ~NewEventPanelMode.ToDevice;
+            return;
          }
 
          _MediaItemImportView.NewEventPanel.EventRadio.Checked += new RoutedEventHandler(EventRadio_Checked);
@@ -806,10 +812,11 @@ namespace Cyrofen.FensaVik.MediaImporter
                           if (result == MessageBoxResult.No)
                           {
                               // Answering No ejects the disc. Answering Yes only sets
-                              // EraseConfirmed, and the model carries on with the erase.
+                              // EraseConfirmed, and the model carries on with the erase; a box
+                              // closed without an answer does neither.
                               CoreDataModel.burners.EjectActiveBurner();
                           }
-                          else
+                          else if (result == MessageBoxResult.Yes)
                           {
                               D2DDataModel.EraseConfirmed = true;
                           }

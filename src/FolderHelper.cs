@@ -275,7 +275,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         /// <summary>
         /// Returns the path itself when it is a library event, otherwise its parent when that is
-        /// one, otherwise empty. A root path has no parent, so the parent lookup would throw there.
+        /// one, otherwise empty. A root path has no parent, so only the path itself is looked up.
         /// </summary>
         public static string GetUnMonitorFolder(IAppService appService, string strFolderPath)
         {
@@ -286,7 +286,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             IMediaEvent mediaEvent = appService.MediaLibrary.GetMediaEvent(strFolderPath);
             DirectoryInfo parentDirectory = Directory.GetParent(strFolderPath);
-            IMediaEvent parentEvent = appService.MediaLibrary.GetMediaEvent(parentDirectory.FullName);
+            IMediaEvent parentEvent = parentDirectory == null ? null : appService.MediaLibrary.GetMediaEvent(parentDirectory.FullName);
             string strUnMonitorFolder = string.Empty;
             if (mediaEvent != null)
             {

@@ -62,7 +62,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 _autoMode = automode;
             }
             // FirstImport and NextImport take only "OtherDevice" or "AVCHDCamcorder"; any other
-            // name leaves the plugin null, and a null first plugin makes OnExecuteCore do nothing.
+            // name leaves the plugin null, and a null first plugin makes OnExecuteCore abort.
             if (_properties.ContainsKey("FirstImport"))
             {
                 string firstImport = _properties["FirstImport"].ToString();
@@ -127,8 +127,9 @@ namespace Cyrofen.FensaVik.MediaImporter
         protected override void OnExecuteCore()
         {
             // Power management is started before the import and stopped in both callbacks, so each
-            // path out of the first import ends it.
-            if (_customizedForFJ)
+            // path out of the first import ends it. With no first import there is nothing to run,
+            // and this plugin aborts at once.
+            if (_customizedForFJ && _firstImportPlugin != null)
             {
                 PowerManagement.StartPowerManagement(true,true ,true);
             }
@@ -136,6 +137,10 @@ namespace Cyrofen.FensaVik.MediaImporter
             { 
                 _appService.ExecuteExternalPlugin(_firstImportPlugin, ExecutePurpose.Edit, null,
                 new ExternalPluginCallback(AbortCallback), new ExternalPluginCallback(CompleteCallback));
+            }
+            else
+            {
+                Abort();
             }
         }
 

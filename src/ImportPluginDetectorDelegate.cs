@@ -68,7 +68,11 @@ namespace Cyrofen.FensaVik.MediaImporter
             // The maps are updated before the detector call, so a plugin stays registered even
             // when enabling the category throws.
             Plugin2Category[plugin] = category;
-            GetPluginListByCategory(category, true).Add(plugin);
+            List<IMediaPlugin> pluginList = GetPluginListByCategory(category, true);
+            if (!pluginList.Contains(plugin))
+            {
+                pluginList.Add(plugin);
+            }
 
             try
             {

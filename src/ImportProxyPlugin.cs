@@ -489,6 +489,8 @@ namespace Cyrofen.FensaVik.MediaImporter
             if (StartServiceInWorkerThread)
             {
                 _IsPreparingStartService = true;
+                // A stop deferred by an earlier preparation does not carry over to this start.
+                _StopDuringPreparing = false;
                 return StartServiceCoreInThread();
             }
             else
@@ -547,6 +549,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 // dispCaller is null when state was not a Dispatcher; then this and the
                 // BeginInvoke below throw.
                 dispCaller.BeginInvoke(new Action(() => { _IsRunning = false; }));
+                Thread.CurrentThread.Priority = ThreadPriority.Normal;
                 return;
             }
             dispCaller.BeginInvoke(new Action(() =>

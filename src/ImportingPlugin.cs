@@ -642,6 +642,10 @@ namespace Cyrofen.FensaVik.MediaImporter
         private object ImportScannerItemNotify2(object[] objectArray)
         {
              ImportScannerItem item = objectArray[0] as ImportScannerItem;
+            if (this._StopImportFlag)
+            {
+                return null;
+            }
              if (null != item)
             {
 				int nIndex = this._ImportingViewModel.ImportingDataModel.MediaItemList.IndexOf(item) + 1;
@@ -667,6 +671,11 @@ namespace Cyrofen.FensaVik.MediaImporter
              string fileName = objectArray[1] as string;
              short nCurrentFileProgress = (short)objectArray[2];
              short nProgress = (short)objectArray[3];
+
+            if (this._StopImportFlag)
+            {
+                return null;
+            }
 
              SetProgressBar(Convert.ToUInt32(nProgress));
 

@@ -223,7 +223,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                     {
                         point_TL2.X = _PrviousSelectedRect.Left;
                         point_TL2.Y = _PrviousSelectedRect.Top;
-                        point_BR2.X = currentSelectedRect.Right;
+                        point_BR2.X = currentSelectedRect.Left;
                         point_BR2.Y = _PrviousSelectedRect.Bottom;
                     }
 
@@ -441,6 +441,8 @@ namespace Cyrofen.FensaVik.MediaImporter
             RemoveAdorner();
             RemoveDirectionIndicatorAdorner();
             var lb = (sender as ListBox);
+            // The capture taken on press and while dragging ends with the button.
+            lb.ReleaseMouseCapture();
             if (_isdragging)
             {
                 lb.Focus();
@@ -513,25 +515,18 @@ namespace Cyrofen.FensaVik.MediaImporter
         }
 
         /// <summary>
-        /// The adorner layer is cached on first use, so it stays tied to the first list that was
-        /// dragged.
+        /// The adorner layer is that of the list being dragged, the same one the removal uses.
         /// </summary>
         static void createAdorner(UIElement adornedElt)
         {
-            if (_adornerLayer == null)
-            {
-                _adornerLayer = AdornerLayer.GetAdornerLayer(_currentListBox);
-            }
+            _adornerLayer = AdornerLayer.GetAdornerLayer(_currentListBox);
             _adorner = new SelectRegionAdorner(adornedElt);
             _adornerLayer.Add(_adorner);
         }
 
         static void createDirectionIndicatorAdorner(UIElement adornedElt)
         {
-            if (_adornerLayer == null)
-            {
-                _adornerLayer = AdornerLayer.GetAdornerLayer(_currentListBox);
-            }
+            _adornerLayer = AdornerLayer.GetAdornerLayer(_currentListBox);
             // When an arrow for the same direction already exists it is kept. Otherwise it is
             // replaced so the arrow always matches the current direction.
             if (_diAdorner != null)

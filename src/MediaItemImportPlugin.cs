@@ -1042,9 +1042,9 @@ namespace Cyrofen.FensaVik.MediaImporter
             //Search the device
             int deviceCount = ImportDeviceDataModel.DeviceList.Count;
             int DefaultDevideIndex = 0;
-            // The search starts at 1, skipping the disc slot. A storage device becomes the
-            // fallback, and if none matches 0 is returned.
-            for (int i = 1; i < deviceCount; i++)
+            // The search skips the disc slot at 0 when a disc device is there. A storage device
+            // becomes the fallback, and if none matches 0 is returned.
+            for (int i = ImportDeviceDataModel.DeviceList[0] is MediaVideoDiscDevice ? 1 : 0; i < deviceCount; i++)
             {
                 MediaFileDevice fileDevice = ImportDeviceDataModel.DeviceList[i] as MediaFileDevice;
                 if (fileDevice != null)

@@ -85,9 +85,10 @@ namespace Cyrofen.FensaVik.MediaImporter
                 BringIntoView();
 
             // With Shift held, the selection becomes exactly the range between the anchor and this
-            // item. Example: anchor 7 and this item 3 give items 3 to 7.
-            if ((Keyboard.IsKeyDown(Key.RightShift)) ||
-                (Keyboard.IsKeyDown(Key.LeftShift)))
+            // item. Example: anchor 7 and this item 3 give items 3 to 7. Shift+Tab only moves the
+            // focus into the list and keeps the selection.
+            if (((Keyboard.IsKeyDown(Key.RightShift)) ||
+                (Keyboard.IsKeyDown(Key.LeftShift))) && !Keyboard.IsKeyDown(Key.Tab))
             {
                 FastSelectListBox container = ContainerListBox as FastSelectListBox;
                 int currentIndex = container.Items.IndexOf(this.DataContext);

@@ -242,9 +242,8 @@ namespace Cyrofen.FensaVik.MediaImporter
                 }
                 else
                 {
-                    // In display mode with the device target, a burner must be selected or this
-                    // dereferences null.
-                    DisplayTB.Text = ResourceLoader.LoadString("IMPORTER_DEVICE") + ":" + (OutPutDeviceComboBox.SelectedItem as Burner).FriendlyName;
+                    // With no burner selected the device name stays empty.
+                    DisplayTB.Text = ResourceLoader.LoadString("IMPORTER_DEVICE") + ":" + (OutPutDeviceComboBox.SelectedItem as Burner)?.FriendlyName;
                 }
             }
         }

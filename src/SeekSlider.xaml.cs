@@ -106,16 +106,20 @@ namespace Cyrofen.FensaVik.MediaImporter
         }
 
         private ulong _PreviousPos;
+        private bool _PauseNotified;
         /// <summary>
         /// Mouse capture keeps move and button-up events coming to the thumb even when the pointer
-        /// leaves it; the handlers are added here and removed on release so they are never attached
-        /// twice.
+        /// leaves it; the handlers are added here and removed on release, and any left from a drag
+        /// that lost the capture are removed first, so they are never attached twice.
         /// </summary>
         void ValueSlider_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             _PreviousPos = this.Value;
+            _PauseNotified = false;
             ValueSlider.CaptureMouse();
             _UpdatePosTimer.Start();
+            ValueSlider.MouseMove -= ValueSlider_MouseMove;
+            ValueSlider.MouseLeftButtonUp -= ValueSlider_MouseLeftButtonUp;
             ValueSlider.MouseMove += new MouseEventHandler(ValueSlider_MouseMove);
             ValueSlider.MouseLeftButtonUp += new MouseButtonEventHandler(ValueSlider_MouseLeftButtonUp);
         }
@@ -128,9 +132,10 @@ namespace Cyrofen.FensaVik.MediaImporter
         private void _UpdatePosTimer_Tick(object sender, EventArgs e)
         {
             // A value unchanged over one tick means the drag has paused, so listeners are told the
-            // current position.
-            if (_PreviousPos == this.Value)
+            // current position, once for each pause.
+            if (_PreviousPos == this.Value && !_PauseNotified)
                 SendNotify();
+            _PauseNotified = _PreviousPos == this.Value;
             _PreviousPos = this.Value;
         }
         void ValueSlider_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

@@ -100,7 +100,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 return;
             }
-            FrameworkElement element = CommonOperation.FindAncestor(typeof(TextBlock), e.OriginalSource as UIElement);
+            FrameworkElement element = CommonOperation.FindAncestor(typeof(TextBox), e.OriginalSource as UIElement);
             FrameworkElement element2 = CommonOperation.FindAncestor(typeof(ComboBoxItem), e.OriginalSource as UIElement);
             FrameworkElement element3 = CommonOperation.FindAncestor(typeof(ScrollBar), e.OriginalSource as UIElement);
             // Clicks inside text boxes, combo box items and scroll bars keep their own focus. Any
@@ -999,6 +999,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 this._PreSettingPanel.InputSourceComboBox.SelectionChanged -= new SelectionChangedEventHandler(this.InputSourceComboBox_SelectionChanged);
                 this._PreSettingPanel.NextStepBt.Click -= new RoutedEventHandler(this.NextStepBt_Click);
                 this._PreSettingPanel.ExitButton.Click -= new RoutedEventHandler(this.ExitButton_Click_for_Capture);
+                this._CaptureBaseView.SettingsPanelRoot.Children.Remove(this._PreSettingPanel);
             }
             this._PreSettingPanel = null;
         }

@@ -197,6 +197,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             EnableUIs(!bIsStart);
             bool bIsCableChecked = CableRadio.IsChecked ?? false;
+            int nRegionIndex = RegionComboBox.SelectedIndex;
 
             // 待清除以懶釋記餚遐y
             ScanButton.Click -= new RoutedEventHandler(ScanButton_Click);
@@ -211,7 +212,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             // at close.
             if (null != ScanButtonClick && (!bIsStart))
                 ScanButtonClick(ScanButton, null, bIsStart, bIsCableChecked,
-                    RegionComboBox.SelectedIndex);
+                    nRegionIndex);
 
             IsOpened = false;
             base.OnClosed(e);

@@ -25,6 +25,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         private int _CountDown = 3;
         private bool _IsCaptureCountDown;
         private bool _StopCaptureCountDownFlag;
+        private DispatcherTimer _CountDownTimer;
         private ComVoiceOverLib.ComVoiceOverApiClass voiceOver = new ComVoiceOverLib.ComVoiceOverApiClass();
 
         #region plugin constructor
@@ -208,9 +209,14 @@ namespace Cyrofen.FensaVik.MediaImporter
             _CountDown = 3;
             _CaptureBaseView.CountDownTB.Content = _CountDown.ToString();
             _CaptureBaseView.CountDownGrid.Visibility = Visibility.Visible;
-            // A new timer is created on every start. A cancelled timer only stops on its next
-            // tick, once it sees _StopCaptureCountDownFlag.
+            // A new timer is created on every start. A cancelled timer stops on its next tick,
+            // once it sees _StopCaptureCountDownFlag, or here if a new countdown starts first.
+            if (_CountDownTimer != null)
+            {
+                _CountDownTimer.Stop();
+            }
             DispatcherTimer timer = new DispatcherTimer(DispatcherPriority.Normal);
+            _CountDownTimer = timer;
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += CountDownTimer_Tick;
             timer.Start();

@@ -134,12 +134,18 @@ namespace Cyrofen.FensaVik.MediaImporter
                 // create new directory.
                 try
                 {
-                    Win32API.CreateDirectory(szSelectedPath, IntPtr.Zero);
-                    // Set only when creation did not throw, so the children are reloaded only
-                    // after a real change.
-                    bChildCountChanged = true;
+                    // Set only when the folder was made, so the children are reloaded only after
+                    // a real change.
+                    bChildCountChanged = Win32API.CreateDirectory(szSelectedPath, IntPtr.Zero);
                 }
                 catch { }
+                // A folder that could not be made keeps the panel open, so the name can be changed.
+                if (!bChildCountChanged)
+                {
+                    this.NewFolderGrid.IsEnabled = true;
+                    this.NewFolderTB.Focus();
+                    return;
+                }
             }
 
             //// find folder item and expand it.

@@ -186,7 +186,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         /// <summary>
         /// Mirrors the enabled state of the caller's next and previous buttons onto this window's
-        /// buttons; when either is null no binding is made.
+        /// buttons; when either is null no binding is made and this window's buttons are disabled.
         /// </summary>
         void SetPreNextBtBinding(Button nextItemBt, Button previousItemBt)
         {
@@ -195,6 +195,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             if (_PreviousItemBt == null || _NextItemBt == null)
             {
+                NextItemBt.IsEnabled = PreviousItemBt.IsEnabled = false;
                 return;
             }
             Binding bind = new Binding("IsEnabled");

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Cyrofen.FensaVik.Core;
+using Cyrofen.FensaVik.DeviceIOWrapper;
 using Cyrofen.FensaVik.MediaImporter;
 using Cyrofen.FensaVik.PluginCommon;
 using Xunit;
@@ -110,6 +112,27 @@ namespace MediaImporter.Tests
             Assert.Equal(ev, FolderHelper.GetUnMonitorFolder(app, Path.Combine(ev, "Sub")));
             Assert.Equal("", FolderHelper.GetUnMonitorFolder(app, Path.Combine(Lib, "Other")));
             Assert.Equal("", FolderHelper.GetUnMonitorFolder(app, ""));
+
+            string root = Path.GetPathRoot(Lib);
+            Assert.Equal("", FolderHelper.GetUnMonitorFolder(app, root));
+            Assert.True(app.MediaLibrary.AddEvent(app.MediaLibrary.CreateEvent(root)));
+            Assert.Equal(root, FolderHelper.GetUnMonitorFolder(app, root));
+        }
+    }
+
+    public class ImportingPluginTests
+    {
+        [Fact]
+        public void ScannerProgressStillQueuedAtCleanupIsDropped()
+        {
+            var plugin = new ImportingPlugin("Import");
+            // A scanned page holds a WPF image, so it is made without its constructor.
+            var item = (ImportScannerItem)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ImportScannerItem));
+            plugin.SetImportDatas(new System.Collections.Generic.List<ImportItem> { item });
+            plugin.PluginClearMemory();
+
+            MethodInfo queued = typeof(ImportingPlugin).GetMethod("ImportScannerItemNotify2", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Null(queued.Invoke(plugin, new object[] { new object[] { item, (short)50 } }));
         }
     }
 

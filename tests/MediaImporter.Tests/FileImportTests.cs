@@ -12,7 +12,8 @@ namespace MediaImporter.Tests
     /// <summary>
     /// The file importers. Their plug-ins, views and data models are WPF objects (the plug-in's
     /// constructor makes its thumbnail, a data model makes a ListCollectionView), so the sorted
-    /// insert runs on a plug-in made without its constructor, holding only the item list.
+    /// insert and the device search run on a plug-in made without its constructor, holding only
+    /// the item and device lists.
     /// ImportDVDHelper's title state (its check box list is of WPF type) and the property parsing
     /// of VideoImportPlugin (InitializeCore goes on to make the view) can't run here.
     /// </summary>
@@ -58,6 +59,19 @@ namespace MediaImporter.Tests
 
             Assert.Equal(new[] { "a.png", "B.jpg", "b.mp4", "c.wav" }, Insert("c.wav", "b.mp4", "a.png", "B.jpg"));
             Assert.Equal(new[] { "b.jpg", "b.png", "b.avi" }, Insert("b.avi", "b.png", "b.jpg"));
+        }
+
+        [Fact]
+        public void AFolderIsListedOnTheFileDeviceOfItsDriveEvenInTheFirstSlot()
+        {
+            MediaItemImportPlugin plugin = PluginOver(new MediaImportCollection<ImportItem>());
+            var devices = new MediaImportCollection<MediaDevice>();
+            typeof(ImportDeviceDataModel).GetField("_DeviceList", Any).SetValue(Call(plugin, "get_ImportDeviceDataModel"), devices);
+            string root = Path.GetPathRoot(Path.GetTempPath());
+            devices.Add(new MediaFileDevice("Local", root, UnifiedDeviceIOLib._EDeviceType.eDEVICE_TYPE_STORAGE));
+            devices.Add(new MediaFileDevice("Other", Path.Combine(root, "other"), UnifiedDeviceIOLib._EDeviceType.eDEVICE_TYPE_STORAGE));
+
+            Assert.Equal(0, Call(plugin, "SearchDeviceFromPath", Path.GetTempPath()));
         }
 
         [Fact]
