@@ -6,7 +6,7 @@ namespace Cyrofen.FensaVik.DeviceIOWrapper
 {
     public delegate void VoidDelegate();
     public delegate void VoidOneDelegate(object o);
-    public delegate object MoreParameterDelegate(object[] array);
+    public delegate object MoreParameterDelegate(object[] parameters);
     public delegate void DeviceChangedEventHandler(MediaDevice device);
     public delegate void ImportNotifyEventHandler(string strFilePath, short nCurrentFileProgress, short nProgress, string strImportPath);
     public delegate void ImportDVDNotifyEventHandler(uint nTitleIndex, string strShowName, short nCurrentFileProgress, short nProgress, string strImportPath);

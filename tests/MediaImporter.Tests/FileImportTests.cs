@@ -86,9 +86,9 @@ namespace MediaImporter.Tests
 
     public class DVDChapterTests
     {
-        private static ImportDVDItem Chapter(uint title, uint obj)
+        private static ImportDVDItem Chapter(uint title, uint chapter)
         {
-            return new ImportDVDItem { TitleIndex = title, ObjectIndex = obj, PresentIndex = title };
+            return new ImportDVDItem { TitleIndex = title, ObjectIndex = chapter, PresentIndex = title };
         }
 
         [Fact]
