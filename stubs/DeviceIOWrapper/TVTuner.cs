@@ -1,5 +1,5 @@
 // Stand-in for the host's DeviceIOWrapper library: the TV capture card (tuner) and its regions and
-// channels, with only the members that src/ calls or its views bind. A device: no card is listed
+// channels, with only the members that src/ calls or its views bind. No card is listed
 // and its lists start empty, a setting that needs a card is refused or ignored and
 // a scan never starts.
 using System.Collections.Generic;

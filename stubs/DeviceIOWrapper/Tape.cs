@@ -1,6 +1,6 @@
 // Stand-in for the host's DeviceIOWrapper library: the DV deck (MediaDVDevice), a scene found on its
 // tape (ImportTapeItem) and the device manager's tape members, with only the members that src/
-// calls. A device: no deck is listed, the transport does not move (the deck reads as stopped at
+// calls. No deck is listed, the transport does not move (the deck reads as stopped at
 // time code zero), a scan finds no scene, the tape flags read false and an import records no scene.
 using System.Collections.Generic;
 using UnifiedDeviceIOLib;

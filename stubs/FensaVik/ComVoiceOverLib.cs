@@ -1,5 +1,5 @@
-// Stand-in for the host's ComVoiceOverLib COM interop library: the microphone level meter. A
-// device: plain, there is no microphone here, so monitoring starts and stops and reports no level.
+// Stand-in for the host's ComVoiceOverLib COM interop library: the microphone level meter. There
+// is no microphone here, so monitoring starts and stops and reports no level.
 namespace ComVoiceOverLib
 {
     /// <summary>The level of the right and left channel.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the host's VolumeControl library: the sound mixer (speaker volume, microphone
-// recording volume and mute). A device: plain, it keeps the values it is given in memory.
+// recording volume and mute). It keeps the values it is given in memory.
 namespace Cyrofen.FensaVik.VolumeControl
 {
     public static class CMixerControl
