@@ -157,7 +157,7 @@ namespace Cyrofen.FensaVik.MediaImporter
          foreach (ImportItem item in _MediaItemImportView.SelectItemPanel.MediaListBox.GLBSelectedItems)
          {
             totalImportSize += item.ItemSize;
-            if (this.IsToDevice == true && item is ImportAVCHDItem)
+            if (this.IsToDevice && item is ImportAVCHDItem)
             {
                // The duration is a uint, so a very large total would wrap around instead of
                // failing.
@@ -328,8 +328,6 @@ namespace Cyrofen.FensaVik.MediaImporter
          Binding binding;
 
          binding = new Binding();
-
-         binding = new Binding();
          binding.Source = D2DDataModel;
          binding.Path = new PropertyPath("MaxCaptureDuration");
          binding.Converter = new RemainingTimeConverter();//<== use this converter to convert second
@@ -498,8 +496,7 @@ namespace Cyrofen.FensaVik.MediaImporter
       /// </summary>
       private bool ImportToDeviceSetting(FolderType folderType)
       {
-          var result = D2DImportCheck();
-          if (!result)
+          if (!D2DImportCheck())
           {
               return false;
           }
@@ -719,7 +716,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                               // Any other type throws.
                               bool burnResult = (bool)sender;
                               string burnResultString;
-                              if (burnResult == true)
+                              if (burnResult)
                               {
                                   burnResultString = Cyrofen.FensaVik.Create.AuthoringCore.ResourceLoader.LoadString("BURN_DISC_COMPLETE");
                               }
