@@ -130,10 +130,10 @@ namespace Cyrofen.FensaVik.MediaImporter
                 // shown.
                 for (int i = 0; i < project_name.Length && check; i++)
                 {
-                    char _c = project_name[i];
+                    char c = project_name[i];
                     for (int n = 0; n < invalidFileNameChar.Length; n++)
                     {
-                        if (invalidFileNameChar[n] == _c)
+                        if (invalidFileNameChar[n] == c)
                         {
                             check = false;
                             _D2DPlugin.ApplicationService.MessageBox.Show(Cyrofen.FensaVik.Create.Authoring.ResourceLoader.LoadString("INVALID_CHARS"), MessageBoxButton.OK);
@@ -161,9 +161,9 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         }
 
-        private void D2DHelper_D2dDataModel_callback(D2DDataModel.DTDMessage msg, object b)
+        private void D2DHelper_D2dDataModel_callback(D2DDataModel.DTDMessage msg, object sender)
         {
-            _D2DPlugin.D2dDataModel_Callback(msg, b);
+            _D2DPlugin.D2dDataModel_Callback(msg, sender);
         }
 
         private void D2DHelper_ProjectFmt_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
