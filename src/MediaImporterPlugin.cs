@@ -220,7 +220,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             _ScannerImportView.IsEnabled = true;
             // Select All stays disabled until at least one scanned page is in the list.
-            _ScannerImportView.SelectItemPanel.SelectAllCheckBox.IsEnabled = (0 < ImportDeviceDataModel.MediaItemList.Count) ? true : false;
+            _ScannerImportView.SelectItemPanel.SelectAllCheckBox.IsEnabled = 0 < ImportDeviceDataModel.MediaItemList.Count;
             _ScannerImportView.ScannerButton.IsEnabled = true;
             Window win = Window.GetWindow(_ScannerImportView);
             win.Focus();
@@ -245,9 +245,9 @@ namespace Cyrofen.FensaVik.MediaImporter
         }
 
       
-        private void ScannerImportPlugin_ScannerScanCompleted2(object obj)
+        private void ScannerImportPlugin_ScannerScanCompleted2(object scannedItem)
         {
-            ImportScannerItem importItem = obj as ImportScannerItem;
+            ImportScannerItem importItem = scannedItem as ImportScannerItem;
             ImportDeviceDataModel.MediaItemList.Add(importItem);
             // Cancel SelectAll;
             if (_ScannerImportView != null)
@@ -752,12 +752,12 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             // The double-click may land on any child element, so the enclosing list item is
             // searched for; clicks outside an item are ignored.
-            ListBoxItem currentProjectItem = CommonOperation.FindAncestor(typeof(ListBoxItem), e.OriginalSource as System.Windows.UIElement) as ListBoxItem;
-            if (currentProjectItem != null)
+            ListBoxItem deviceListItem = CommonOperation.FindAncestor(typeof(ListBoxItem), e.OriginalSource as System.Windows.UIElement) as ListBoxItem;
+            if (deviceListItem != null)
             {
-                DeviceImportPlugin item = currentProjectItem.DataContext as DeviceImportPlugin;
+                DeviceImportPlugin plugin = deviceListItem.DataContext as DeviceImportPlugin;
                 // No media items are passed when a device is started from the list directly.
-                _appService.ExecuteExternalPlugin(item, Cyrofen.FensaVik.PluginCommon.ExecutePurpose.Import, null, new Cyrofen.FensaVik.PluginCommon.ExternalPluginCallback(AbortCallback), new Cyrofen.FensaVik.PluginCommon.ExternalPluginCallback(CompleteCallback));
+                _appService.ExecuteExternalPlugin(plugin, Cyrofen.FensaVik.PluginCommon.ExecutePurpose.Import, null, new Cyrofen.FensaVik.PluginCommon.ExternalPluginCallback(AbortCallback), new Cyrofen.FensaVik.PluginCommon.ExternalPluginCallback(CompleteCallback));
             }
         }
 
