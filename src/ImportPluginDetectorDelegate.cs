@@ -218,7 +218,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             // Only hardware notifications are handled; other event types are dropped.
             if (eventType == _ENotifyEventType.E_NOTIFY_HARDWARE)
             {
-                var d = Application.Current.Dispatcher;
+                var dispatcher = Application.Current.Dispatcher;
                 // Runs on the UI thread because it updates plugin highlighting and raises
                 // DetectDeviceAdded.
                 Action action = new Action(() =>
@@ -231,7 +231,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                     }
                 });
 
-                d.BeginInvoke(action, null);
+                dispatcher.BeginInvoke(action, null);
             }
         }
 
@@ -239,13 +239,13 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             if (eventType == _ENotifyEventType.E_NOTIFY_HARDWARE)
             {
-                var d = Application.Current.Dispatcher;
+                var dispatcher = Application.Current.Dispatcher;
                 Action action = new Action(() =>
                 {
                     this.UpdateCategory(deviceCategory);
                 });
 
-                d.BeginInvoke(action, null);
+                dispatcher.BeginInvoke(action, null);
             }
         }
     }
