@@ -57,9 +57,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
             if (_properties.ContainsKey("AutoMode"))
             {
-                bool automode = false;
-                bool.TryParse(_properties["AutoMode"].ToString(), out automode);
-                _autoMode = automode;
+                bool.TryParse(_properties["AutoMode"].ToString(), out _autoMode);
             }
             // FirstImport and NextImport take only "OtherDevice" or "AVCHDCamcorder"; any other
             // name leaves the plugin null, and a null first plugin makes OnExecuteCore abort.
