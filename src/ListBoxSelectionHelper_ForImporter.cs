@@ -65,7 +65,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             ListBox element = d as ListBox;
 
-            if ((bool)e.NewValue == true)
+            if ((bool)e.NewValue)
             {
                 ListBoxSelectionHelper_ForImporter.SetEnableExtendedSelection(d, true);
 
@@ -182,8 +182,8 @@ namespace Cyrofen.FensaVik.MediaImporter
                 if (mousePos.Y > listBox.RenderSize.Height)
                     mousePos.Y = listBox.RenderSize.Height;
 
-                Rect newSelectedRect = new Rect(new Size(0, 0));
-                Rect ChangedNewSelectedRect = new Rect(new Size(0, 0));
+                Rect releasedHorizontalStrip = new Rect(new Size(0, 0));
+                Rect releasedVerticalStrip = new Rect(new Size(0, 0));
 
                 // The start point is shifted by the scroll offset gathered during the drag. For
                 // example, a start at Y=300 after scrolling down 100 becomes Y=200, so the
@@ -234,9 +234,9 @@ namespace Cyrofen.FensaVik.MediaImporter
                         point_BR2.X = _PrviousSelectedRect.Right;
                         point_BR2.Y = _PrviousSelectedRect.Bottom;
                     }
-                    newSelectedRect = new Rect(point_TL, point_BR);
+                    releasedHorizontalStrip = new Rect(point_TL, point_BR);
 
-                    ChangedNewSelectedRect = new Rect(point_TL2, point_BR2);
+                    releasedVerticalStrip = new Rect(point_TL2, point_BR2);
                 }
                 // This is stored before hit testing so the next move compares against this frame's
                 // rectangle.
@@ -318,13 +318,13 @@ namespace Cyrofen.FensaVik.MediaImporter
                 }
                 // Strips that left the rectangle are hit tested first, so items in them are
                 // toggled back before the current area selects anew.
-                if ((newSelectedRect.Width != 0) && (newSelectedRect.Height != 0))
+                if ((releasedHorizontalStrip.Width != 0) && (releasedHorizontalStrip.Height != 0))
                 {
-                    VisualTreeHelper.HitTest(listBox, new HitTestFilterCallback(UnselectHitTestFilterFunc), new HitTestResultCallback(SelectResultCallback), new GeometryHitTestParameters(new RectangleGeometry(newSelectedRect)));
+                    VisualTreeHelper.HitTest(listBox, new HitTestFilterCallback(UnselectHitTestFilterFunc), new HitTestResultCallback(SelectResultCallback), new GeometryHitTestParameters(new RectangleGeometry(releasedHorizontalStrip)));
                 }
-                if ((ChangedNewSelectedRect.Width != 0) && (ChangedNewSelectedRect.Height != 0))
+                if ((releasedVerticalStrip.Width != 0) && (releasedVerticalStrip.Height != 0))
                 {
-                    VisualTreeHelper.HitTest(listBox, new HitTestFilterCallback(UnselectHitTestFilterFunc), new HitTestResultCallback(SelectResultCallback), new GeometryHitTestParameters(new RectangleGeometry(ChangedNewSelectedRect)));
+                    VisualTreeHelper.HitTest(listBox, new HitTestFilterCallback(UnselectHitTestFilterFunc), new HitTestResultCallback(SelectResultCallback), new GeometryHitTestParameters(new RectangleGeometry(releasedVerticalStrip)));
                 }
 
                 // Items already recorded in _selectedItem are skipped here, so each item flips
@@ -352,7 +352,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 case Direction.Up:
                     _offSet.Y -= e.VerticalChange;
                     _diAdorner.Left = _currentListBox.RenderSize.Width / 2;
-                    _diAdorner.Top = 0 + (50);
+                    _diAdorner.Top = 50;
                     break;
                 case Direction.Down:
                     _offSet.Y -= e.VerticalChange;
@@ -361,7 +361,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                     break;
                 case Direction.Left:
                     _offSet.X -= e.HorizontalChange;
-                    _diAdorner.Left = 0 + (65);
+                    _diAdorner.Left = 65;
                     _diAdorner.Top = _currentListBox.RenderSize.Height / 2 - 50;
                     break;
                 case Direction.Right:
