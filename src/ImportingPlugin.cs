@@ -659,7 +659,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             return null; 
 		}
 
-        private void AudioDiscImportPlugin_ImportRipCDItemNofity(uint titleIndex, string fileName, short nCurrentFileProgress, short nProgress)
+        private void ImportingPlugin_ImportRipCDItemNofity(uint titleIndex, string fileName, short nCurrentFileProgress, short nProgress)
 		{
             object[] strValuesPara = new object[4] { titleIndex, fileName, nCurrentFileProgress, nProgress };
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportRipCDItem2), strValuesPara);
@@ -789,7 +789,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             GGDeviceIOManager.GetInstance().ImportMediaItemNotify += new ImportNotifyEventHandler(this.ImportingPlugin_ImportMediaItem);
             GGDeviceIOManager.GetInstance().ImportDVDItemNotify += new ImportDVDNotifyEventHandler(this.ImportingPlugin_ImportDVDItemNotify);
             GGDeviceIOManager.GetInstance().ImportScannerItemNotify += new ImportScannerEventHandler(this.ImportingPlugin_ImportScannerItemNotify);
-            GGDeviceIOManager.GetInstance().ImportRipCDItemNofity += new ImportRipCDNotifyEventHandler(this.AudioDiscImportPlugin_ImportRipCDItemNofity);
+            GGDeviceIOManager.GetInstance().ImportRipCDItemNofity += new ImportRipCDNotifyEventHandler(this.ImportingPlugin_ImportRipCDItemNofity);
             GGDeviceIOManager.GetInstance().ImportTapeItemNotify += new ImportTapeNotifyEventHandler(this.ImportingPlugin_ImportTapeItemNotify);
             GGDeviceIOManager.GetInstance().ImportCompleted += new MoreParameterDelegate(ImportingPlugin_ImportCompleted);
             GGDeviceIOManager.GetInstance().ImportCompletedEx += new ImportCompletedEventHandler(ImportingPlugin_ImportCompletedEx);
@@ -854,7 +854,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 			GGDeviceIOManager.GetInstance().ImportMediaItemNotify -= new ImportNotifyEventHandler(this.ImportingPlugin_ImportMediaItem);
 			GGDeviceIOManager.GetInstance().ImportDVDItemNotify -= new ImportDVDNotifyEventHandler(this.ImportingPlugin_ImportDVDItemNotify);
             GGDeviceIOManager.GetInstance().ImportScannerItemNotify -= new ImportScannerEventHandler(this.ImportingPlugin_ImportScannerItemNotify);
-            GGDeviceIOManager.GetInstance().ImportRipCDItemNofity -= new ImportRipCDNotifyEventHandler(this.AudioDiscImportPlugin_ImportRipCDItemNofity);
+            GGDeviceIOManager.GetInstance().ImportRipCDItemNofity -= new ImportRipCDNotifyEventHandler(this.ImportingPlugin_ImportRipCDItemNofity);
             GGDeviceIOManager.GetInstance().ImportTapeItemNotify -= new ImportTapeNotifyEventHandler(this.ImportingPlugin_ImportTapeItemNotify);
 			GGDeviceIOManager.GetInstance().ImportCompleted -= new MoreParameterDelegate(ImportingPlugin_ImportCompleted);
             GGDeviceIOManager.GetInstance().ImportCompletedEx -= new ImportCompletedEventHandler(ImportingPlugin_ImportCompletedEx);
