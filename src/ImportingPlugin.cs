@@ -368,7 +368,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         private void ImportingPlugin_ImportCompletedEx(Hashtable importItemsTable, bool isAllItemsImported)
         {
             //need to check the import is interupted by the user. DDTS1015713 and 1018603
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new VoidOneDelegate(ImportCompletedAction), (object)isAllItemsImported);
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new VoidOneDelegate(ImportCompletedAction), isAllItemsImported);
         }
 
         /// <summary>
@@ -531,8 +531,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void ImportingPlugin_ImportMediaItem(string strFilePath, short nCurrentFileProgress, short nProgress, string strImportPath)
 		{
-            object[] strValuesPara = new object[4] { strFilePath, nCurrentFileProgress, nProgress, strImportPath };
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportMediaItem2), strValuesPara);
+            object[] notifyArgs = new object[] { strFilePath, nCurrentFileProgress, nProgress, strImportPath };
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportMediaItem2), notifyArgs);
 
         }
 
@@ -571,8 +571,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void ImportingPlugin_ImportDVDItemNotify(uint nTitleIndex, string strShowName, short nCurrentFileProgress, short nProgress, string strImportPath)
 		{
-            object[] strValuesPara = new object[5] { nTitleIndex, strShowName, nCurrentFileProgress, nProgress, strImportPath };
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportDVDItem2), strValuesPara);
+            object[] notifyArgs = new object[] { nTitleIndex, strShowName, nCurrentFileProgress, nProgress, strImportPath };
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportDVDItem2), notifyArgs);
         }
 
         private object ImportDVDItem2(object[] objectArray)
@@ -588,12 +588,12 @@ namespace Cyrofen.FensaVik.MediaImporter
                 return null;
             }
 
-            uint bProgress = 0;
+            uint progress = 0;
             // The short is parsed through its text, so a negative progress fails to parse and is
             // only traced instead of being sent to the taskbar.
-            if (uint.TryParse(nProgress.ToString(), out bProgress))
+            if (uint.TryParse(nProgress.ToString(), out progress))
             {
-                this.SetProgressBar(bProgress);
+                this.SetProgressBar(progress);
             }
             else
             {
@@ -633,8 +633,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void ImportingPlugin_ImportScannerItemNotify(int index, int total, ImportScannerItem item, short nProgress)
 		{
-            object[] strValuesPara = new object[2] { item, nProgress };
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportScannerItemNotify2), strValuesPara);
+            object[] notifyArgs = new object[] { item, nProgress };
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportScannerItemNotify2), notifyArgs);
 
 
         }
@@ -661,8 +661,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void ImportingPlugin_ImportRipCDItemNofity(uint titleIndex, string fileName, short nCurrentFileProgress, short nProgress)
 		{
-            object[] strValuesPara = new object[4] { titleIndex, fileName, nCurrentFileProgress, nProgress };
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportRipCDItem2), strValuesPara);
+            object[] notifyArgs = new object[] { titleIndex, fileName, nCurrentFileProgress, nProgress };
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportRipCDItem2), notifyArgs);
         }
 
         private object ImportRipCDItem2(object[] objectArray)
@@ -696,8 +696,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void ImportingPlugin_ImportTapeItemNotify(uint nCurrentIndex, short nCurrentFileProgress, short nProgress, string strImportPath)
 		{
-            object[] strValuesPara = new object[4] { nCurrentIndex, nCurrentFileProgress, nProgress, strImportPath };
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportTapeItemNotify2), strValuesPara);
+            object[] notifyArgs = new object[] { nCurrentIndex, nCurrentFileProgress, nProgress, strImportPath };
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(ImportTapeItemNotify2), notifyArgs);
         }
 
         private object ImportTapeItemNotify2(object[] objectArray)
