@@ -107,8 +107,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             foreach (object o in importItemsTable.Keys)
             {
-                List<string> n = importItemsTable[o] as List<string>;
-                n.ForEach(delegate(string s)
+                List<string> fileList = importItemsTable[o] as List<string>;
+                fileList.ForEach(delegate(string s)
                 {
                     importItemsList.Add(s);
                 });
@@ -338,8 +338,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             foreach (object o in importItemsTable.Keys)
             {
-                List<string> n = importItemsTable[o] as List<string>;
-                OEMAddImportItemToTray(n);
+                List<string> fileList = importItemsTable[o] as List<string>;
+                OEMAddImportItemToTray(fileList);
             }
         }
 
@@ -1209,11 +1209,11 @@ namespace Cyrofen.FensaVik.MediaImporter
 
                 eventFolderItem.EventMode = EventMode.Editing;
 
-                List<string> evenrFolderList = importItemsTable[event_folder] as List<string>;
+                List<string> eventFileList = importItemsTable[event_folder] as List<string>;
                 IList sources = new ArrayList();
                 try
                 {
-                    foreach (string key in evenrFolderList)
+                    foreach (string key in eventFileList)
                     {
                         sources.Add(System.IO.Path.GetFullPath(key));
                     }
@@ -1222,7 +1222,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 {
                 }
 
-                evenrFolderList = null;
+                eventFileList = null;
 
                 string tracemessage = ResourceLoader.LoadString("IMPORTER_ACTION_ADDDIRECTORY") + ":" + event_folder + " Count = " + sources.Count.ToString();
                 TraceEx.WriteWarning(tracemessage);
@@ -1245,17 +1245,17 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             // Items are grouped by folder name, which is the event name or the file date;
             // MultiImport_ImportFolderList and MultiImport_SelectedItemList stay in step by index.
-            int nFileTime = 0;
+            int folderIndex = 0;
             string strFileTime = GetImportItemFileTime(importItem as IIncrementalImport);
-            nFileTime = this.ImportDeviceDataModel.MultiImport_ImportFolderList.IndexOf(strFileTime);
+            folderIndex = this.ImportDeviceDataModel.MultiImport_ImportFolderList.IndexOf(strFileTime);
             //没找到
-            if (nFileTime == -1)
+            if (folderIndex == -1)
             {
-                nFileTime = this.ImportDeviceDataModel.MultiImport_ImportFolderList.Count;
+                folderIndex = this.ImportDeviceDataModel.MultiImport_ImportFolderList.Count;
                 this.ImportDeviceDataModel.MultiImport_ImportFolderList.Add(strFileTime);
                 this.ImportDeviceDataModel.MultiImport_SelectedItemList.Add(new MediaImportCollection<ImportItem>());
             }
-            this.ImportDeviceDataModel.MultiImport_SelectedItemList[nFileTime].Add(importItem);
+            this.ImportDeviceDataModel.MultiImport_SelectedItemList[folderIndex].Add(importItem);
             // A DVD item of size 0 is measured here so the total used for the space checks
             // includes it.
             if (importItem is ImportDVDItem &&
