@@ -94,20 +94,19 @@ namespace Cyrofen.FensaVik.MediaImporter
             switch(folderType)
             {
                 case FolderType.Videos:
-                    ImportFolder = (EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetMyVideos(), strEventName)); 
+                    ImportFolder = EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetMyVideos(), strEventName);
                     break;
 
                 case FolderType.Music:
-                    ImportFolder = (EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetMyMusic(), strEventName));
+                    ImportFolder = EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetMyMusic(), strEventName);
                     break;
 
                 case FolderType.RecordedTV:
-                    ImportFolder = (EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetRecordTV(), strEventName));
+                    ImportFolder = EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetRecordTV(), strEventName);
                     break;
 
                 default:
-                    ImportFolder = (EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetMyPictures(), strEventName))
-                        ;
+                    ImportFolder = EnvironmentHelper.GetNewFolder(EnvironmentHelper.GetMyPictures(), strEventName);
                     break;
             }
         }
