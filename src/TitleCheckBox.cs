@@ -34,7 +34,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         }
 
         /// <summary>
-        /// Itow title index
+        /// The title index of the bound disc title
         /// </summary>
         public int Index
         {
