@@ -45,7 +45,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         protected Object _D3DSurfaceObj = null;
 
         /// <summary>
-        /// 490 * 1024 * 1024 = 513,802,240 bytes; the long cast keeps the product out of int range.
+        /// 490 * 1024 * 1024 = 513,802,240 bytes.
         /// </summary>
         protected long _MinCaptureSize2 = ((long)490 * 1024 * 1024); //apply 490 MB
         protected bool _ResetCaptureTimeCode = true;
@@ -426,7 +426,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 // The volume is re-read from the mixer on hover, so changes made outside the
                 // application show up.
-                _CaptureBaseView.VolumeControlSlider.Value = (int)CMixerControl.uvGetVolume();
+                _CaptureBaseView.VolumeControlSlider.Value = CMixerControl.uvGetVolume();
                 _CaptureBaseView.PreviewPanel.VolumeControlSlider.Visibility = Visibility.Visible;
             }
             else
@@ -440,7 +440,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             // Now, you can check to see if the StackPanel's value for IsMouseOver has
             // changed to true (i.e., the mouse moved over the StackPanel).
             if (_CaptureBaseView.VolumeStackPanel.IsMouseOver){
-                _CaptureBaseView.VolumeControlSlider.Value = (int)CMixerControl.uvGetVolume();
+                _CaptureBaseView.VolumeControlSlider.Value = CMixerControl.uvGetVolume();
                 _CaptureBaseView.VolumeControlSlider.Visibility = Visibility.Visible;
             }else{
                 _CaptureBaseView.VolumeControlSlider.Visibility = Visibility.Hidden;
@@ -529,21 +529,21 @@ namespace Cyrofen.FensaVik.MediaImporter
                 }
             }
             
-            uint capturededTimeMS = (uint)objectArray[0];
+            uint elapsedMS = (uint)objectArray[0];
             
             // Seconds already recorded in earlier segments, e.g. 0:59:30 gives 3570, so the
             // displayed time keeps running across a disk-space restart.
-            uint capturedTimes = _PreviousCapturedHour * 3600 + _PreviousCapturedMin * 60 + _PreviousCapturedSec;//s
+            uint previousSeconds = _PreviousCapturedHour * 3600 + _PreviousCapturedMin * 60 + _PreviousCapturedSec;//s
             // Whole seconds of the current segment; the milliseconds below one second are dropped,
             // e.g. 45999 ms gives 45.
-            uint captureTimes = capturededTimeMS / 1000;
-            captureTimes += capturedTimes;//s
+            uint totalSeconds = elapsedMS / 1000;
+            totalSeconds += previousSeconds;//s
 
             // Split the total back into h:m:s, e.g. 3570 + 45 = 3615 gives 1:00:15.
-            uint h = captureTimes / 3600;
-            captureTimes -= h * 3600;
-            uint m = captureTimes / 60;
-            uint s = captureTimes % 60;
+            uint h = totalSeconds / 3600;
+            totalSeconds -= h * 3600;
+            uint m = totalSeconds / 60;
+            uint s = totalSeconds % 60;
 
             // The FAT32 4 GB status gets the total time so a subclass can carry it on; only when
             // the subclass handles it is the time display skipped.
@@ -1006,11 +1006,11 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             // ImportFolder must already hold a rooted path. It is set in CaptureBT_Click before
             // capturing starts, and this check only runs while capturing.
-            DriveInfo diTmp = new DriveInfo(Directory.GetDirectoryRoot(ImportDeviceDataModel.ImportFolder));
+            DriveInfo importDrive = new DriveInfo(Directory.GetDirectoryRoot(ImportDeviceDataModel.ImportFolder));
 
             // Below 490 MB free (513,802,240 bytes) on the import folder's drive, the recording is
             // split into a new segment instead of running the disk full.
-            if (diTmp.TotalFreeSpace < _MinCaptureSize2)
+            if (importDrive.TotalFreeSpace < _MinCaptureSize2)
             {
                 ContinueCapture(h, m, s);
             }
@@ -1060,9 +1060,9 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
             CaptureDeviceDataModel.SetCaptureVideoFormats(captureFormats, bIsDVBT);
             int iCount = CaptureDeviceDataModel.VideoFormatList.Count;
-            foreach (CaptureFormatClass tmp in CaptureDeviceDataModel.VideoFormatList)
+            foreach (CaptureFormatClass formatClass in CaptureDeviceDataModel.VideoFormatList)
             {
-                Trace.WriteLine("VideoFormatList have: " + tmp.Format.ToString(), "Capture Device");
+                Trace.WriteLine("VideoFormatList have: " + formatClass.Format.ToString(), "Capture Device");
             }
             int iDefaultFormatIndex = 0;
             for (int i = 0; i < iCount; i++)
