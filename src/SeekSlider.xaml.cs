@@ -96,13 +96,13 @@ namespace Cyrofen.FensaVik.MediaImporter
             if (ValueBorder == null || ValueSlider == null)
                 return;
             double width = ValueBorder.ActualWidth;           
-            double  Margin = (((ulong)value) * width) / Maximum ;
+            double  margin = (value * width) / Maximum ;
             Value = value;
             // A Maximum of 0 makes the division infinite or NaN, so the thumb is pinned to the
             // left edge instead.
-            if ((double.IsNaN(Margin) || double.IsInfinity(Margin)))
-                Margin = 0;
-            ValueSlider.Margin = new Thickness(Margin, 0, 0, 0);
+            if ((double.IsNaN(margin) || double.IsInfinity(margin)))
+                margin = 0;
+            ValueSlider.Margin = new Thickness(margin, 0, 0, 0);
         }
 
         private ulong _PreviousPos;
@@ -179,19 +179,19 @@ namespace Cyrofen.FensaVik.MediaImporter
                 ptMouse.X = ValueBorder.ActualWidth;
             ValueSlider.Margin = new Thickness(ptMouse.X, 0, 0, 0);
             double width = ValueBorder.ActualWidth;
-            double Margin = ValueSlider.Margin.Left;
+            double margin = ValueSlider.Margin.Left;
             // A zero-width track makes this division infinite or NaN before the cast to ulong.
-            ulong Value = (ulong)Math.Round(Margin * Maximum / width);
+            ulong newValue = (ulong)Math.Round(margin * Maximum / width);
             if (!bSendEvent)
             {
-                this.Value = Value;
+                this.Value = newValue;
                 return;
             }
             // The old value is captured into the event args before Value is overwritten.
-            if (Value != this.Value)
+            if (newValue != this.Value)
             {
-                UpdateNotifyEventArgs updateNotify = new UpdateNotifyEventArgs(this.Value, Value);
-                this.Value = Value;
+                UpdateNotifyEventArgs updateNotify = new UpdateNotifyEventArgs(this.Value, newValue);
+                this.Value = newValue;
                 updateNotify.RoutedEvent = UpdateNotityEvent;
                 RaiseEvent(updateNotify); 
             }            
@@ -207,10 +207,10 @@ namespace Cyrofen.FensaVik.MediaImporter
                 return;
 
             double width = ValueBorder.ActualWidth;
-            double Margin = (Value * width) / Maximum;
-            if ((double.IsNaN(Margin) || double.IsInfinity(Margin)))
-                Margin = 0;
-            ValueSlider.Margin = new Thickness(Margin, 0, 0, 0);
+            double margin = (Value * width) / Maximum;
+            if ((double.IsNaN(margin) || double.IsInfinity(margin)))
+                margin = 0;
+            ValueSlider.Margin = new Thickness(margin, 0, 0, 0);
         }
     }
     public class UpdateNotifyEventArgs : RoutedEventArgs
