@@ -259,9 +259,8 @@ namespace Cyrofen.FensaVik.MediaImporter
             PreviewContentPanel.Content = null;
             // An empty SelectedImage means video is showing; only then are the slider range and
             // value passed on.
-            bool isCapture = string.IsNullOrEmpty(SelectedImage);
-            IPlayback pb = (IPlayback)DeviceIOPlayControl;
-            FullScreenWindow.Domodal(PreivewContentGrid, true, pb, NextItemBT, PreItemBT, isCapture ? SeekSlider.Maximum : 0, isCapture ? SeekSlider.Value : 0);
+            bool isVideo = string.IsNullOrEmpty(SelectedImage);
+            FullScreenWindow.Domodal(PreivewContentGrid, true, DeviceIOPlayControl, NextItemBT, PreItemBT, isVideo ? SeekSlider.Maximum : 0, isVideo ? SeekSlider.Value : 0);
         }
 
         private void SeekSlider_UpdateNotify(object sender, UpdateNotifyEventArgs e)
