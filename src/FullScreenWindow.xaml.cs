@@ -31,18 +31,18 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             // Adjust windwo height and width
             // Get window position in screen
-            IntPtr hScreenDC = ScreenHelper.User32.GetDesktopWindow();
+            IntPtr hDesktopWnd = ScreenHelper.User32.GetDesktopWindow();
 
             ScreenHelper.User32.RECT rect = new ScreenHelper.User32.RECT();
             // Sizes the window to the desktop window rectangle, which covers the primary screen
             // only; the XAML places it at 0,0 without borders.
-            ScreenHelper.User32.GetWindowRect(hScreenDC, ref rect);          
+            ScreenHelper.User32.GetWindowRect(hDesktopWnd, ref rect);          
 
             this.Width = (double)(rect.right - rect.left);
             this.Height = (double)(rect.bottom - rect.top);
 
             // A window handle from GetDesktopWindow needs no release, so it is only cleared.
-            hScreenDC = IntPtr.Zero;
+            hDesktopWnd = IntPtr.Zero;
 
             this.PreviewMouseDoubleClick += new MouseButtonEventHandler(FullScreenWindow_PreviewMouseDoubleClick);
             this.PreviewKeyDown += new KeyEventHandler(FullScreenWindow_PreviewKeyDown);
@@ -198,13 +198,13 @@ namespace Cyrofen.FensaVik.MediaImporter
                 NextItemBt.IsEnabled = PreviousItemBt.IsEnabled = false;
                 return;
             }
-            Binding bind = new Binding("IsEnabled");
-            bind.Source = _NextItemBt;
-            NextItemBt.SetBinding(Button.IsEnabledProperty, bind);
+            Binding nextEnabledBinding = new Binding("IsEnabled");
+            nextEnabledBinding.Source = _NextItemBt;
+            NextItemBt.SetBinding(Button.IsEnabledProperty, nextEnabledBinding);
 
-            Binding bind2 = new Binding("IsEnabled");
-            bind2.Source = _PreviousItemBt;
-            PreviousItemBt.SetBinding(Button.IsEnabledProperty, bind2);
+            Binding previousEnabledBinding = new Binding("IsEnabled");
+            previousEnabledBinding.Source = _PreviousItemBt;
+            PreviousItemBt.SetBinding(Button.IsEnabledProperty, previousEnabledBinding);
         }
 
         /// <summary>
