@@ -446,8 +446,8 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             // values[0] must be a bool and values[1] an int; the casts throw if a binding supplies
             // other types.
-            bool bInFormat21 = (bool)values[0];
-            if (!bInFormat21)
+            bool bEnablePreviewControl = (bool)values[0];
+            if (!bEnablePreviewControl)
             {
                 return false;
             }
