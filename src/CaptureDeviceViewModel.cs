@@ -73,7 +73,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 {
                     // Only a new capture is blocked by a failed pre-import step; stopping a
                     // running capture still goes through.
-                    if (_CaptureDeviceDataModel.ImportPreWorkFailed == true)
+                    if (_CaptureDeviceDataModel.ImportPreWorkFailed)
                     {
                         return;
                     }
@@ -111,7 +111,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                         _d2dDataModel.CaptureVideo(_CaptureDeviceDataModel.CapDevTimeBase,
                                                    _CaptureDeviceDataModel.ImportFolder,
                                                    _CaptureDeviceDataModel.CaptureVideoFormat,
-                                                   (uint)sec,
+                                                   sec,
                                                    _CaptureDeviceDataModel.CurrentQuality,
                                                    _CaptureDeviceDataModel.CurrentCaptureRatio,
                                                    _CaptureDeviceDataModel.UseAC3AudioCodec);
@@ -141,7 +141,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             public override void OnExecute(object sender, ExecutedRoutedEventArgs e)
             {
-                if (_CaptureDeviceDataModel.ImportPreWorkFailed == true)
+                if (_CaptureDeviceDataModel.ImportPreWorkFailed)
                 {
                     return;
                 }

@@ -110,7 +110,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         void CaptureImageBT_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (this.EnableCaptureImage == false && CaptureImageBT.Visibility != Visibility.Collapsed)
+            if (!this.EnableCaptureImage && CaptureImageBT.Visibility != Visibility.Collapsed)
             {
                 CaptureImageBT.Visibility = Visibility.Collapsed;
             }
