@@ -37,8 +37,8 @@ namespace Cyrofen.FensaVik.MediaImporter
         protected bool _ContinueCaptureFlag = false;
         protected bool _StartCaptureFlag = false;
 
-        private PropertyDescriptor ButtonIsMouseOver = null;
-        private PropertyDescriptor ButtonIsMouseOver2 = null;
+        private PropertyDescriptor _PreviewVolumeIsMouseOver = null;
+        private PropertyDescriptor _VolumeIsMouseOver = null;
 
         protected bool _HasBeenCaptured = false;
 
@@ -151,11 +151,11 @@ namespace Cyrofen.FensaVik.MediaImporter
             //
             //to display the preview volum control
             //
-            ButtonIsMouseOver = TypeDescriptor.GetProperties(_CaptureBaseView.PreviewPanel.VolumeStackPanel)["IsMouseOver"];
-            ButtonIsMouseOver.AddValueChanged(_CaptureBaseView.PreviewPanel.VolumeStackPanel, OnButtonIsMouseOverChanged);
+            _PreviewVolumeIsMouseOver = TypeDescriptor.GetProperties(_CaptureBaseView.PreviewPanel.VolumeStackPanel)["IsMouseOver"];
+            _PreviewVolumeIsMouseOver.AddValueChanged(_CaptureBaseView.PreviewPanel.VolumeStackPanel, OnPreviewVolumeIsMouseOverChanged);
 
-            ButtonIsMouseOver2 = TypeDescriptor.GetProperties(_CaptureBaseView.VolumeStackPanel)["IsMouseOver"];
-            ButtonIsMouseOver2.AddValueChanged(_CaptureBaseView.VolumeStackPanel, OnButtonIsMouseOverChanged2);
+            _VolumeIsMouseOver = TypeDescriptor.GetProperties(_CaptureBaseView.VolumeStackPanel)["IsMouseOver"];
+            _VolumeIsMouseOver.AddValueChanged(_CaptureBaseView.VolumeStackPanel, OnVolumeIsMouseOverChanged);
 
             InstallPreviewControlButtonBinding();  //Next/Pre Button in the preview panel
 
@@ -418,7 +418,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
         }
 
-        private void OnButtonIsMouseOverChanged(object sender, EventArgs e)
+        private void OnPreviewVolumeIsMouseOverChanged(object sender, EventArgs e)
         {
             // Now, you can check to see if the StackPanel's value for IsMouseOver has
             // changed to true (i.e., the mouse moved over the StackPanel).
@@ -435,7 +435,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
 
         }
-        private void OnButtonIsMouseOverChanged2(object sender, EventArgs e)
+        private void OnVolumeIsMouseOverChanged(object sender, EventArgs e)
         {
             // Now, you can check to see if the StackPanel's value for IsMouseOver has
             // changed to true (i.e., the mouse moved over the StackPanel).
@@ -720,17 +720,17 @@ namespace Cyrofen.FensaVik.MediaImporter
             DeleteButton.ButtonClick -= new DeleteButtonEventHandler(DeleteButton_ButtonClick);
             FullScreenWindow.WindowClose -= new FullScreenWindowCloseEventHandler(FullScreenWindow_WindowClose);
 
-            if (ButtonIsMouseOver != null)
+            if (_PreviewVolumeIsMouseOver != null)
             {
-                ButtonIsMouseOver.RemoveValueChanged(_CaptureBaseView.PreviewPanel.VolumeStackPanel, OnButtonIsMouseOverChanged);
+                _PreviewVolumeIsMouseOver.RemoveValueChanged(_CaptureBaseView.PreviewPanel.VolumeStackPanel, OnPreviewVolumeIsMouseOverChanged);
             }
-            ButtonIsMouseOver = null;
+            _PreviewVolumeIsMouseOver = null;
 
-            if (ButtonIsMouseOver2 != null)
+            if (_VolumeIsMouseOver != null)
             {
-                ButtonIsMouseOver2.RemoveValueChanged(_CaptureBaseView.VolumeStackPanel, OnButtonIsMouseOverChanged2);
+                _VolumeIsMouseOver.RemoveValueChanged(_CaptureBaseView.VolumeStackPanel, OnVolumeIsMouseOverChanged);
             }
-            ButtonIsMouseOver2 = null;
+            _VolumeIsMouseOver = null;
 
             UnInstallPreviewControlButtonBinding();
 
