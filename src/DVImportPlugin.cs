@@ -380,10 +380,10 @@ namespace Cyrofen.FensaVik.MediaImporter
           // maxDuration becomes the seconds.
           int hours = (int)(maxDuration / 3600);
           maxDuration -= hours * 3600;
-          int mis = (int)(maxDuration / 60);
-          maxDuration -= mis * 60;
+          int minutes = (int)(maxDuration / 60);
+          maxDuration -= minutes * 60;
           _DVCaptureOptionPanel.HourSelect.SetValue(hours);
-          _DVCaptureOptionPanel.MinSelect.SetValue(mis);
+          _DVCaptureOptionPanel.MinSelect.SetValue(minutes);
           _DVCaptureOptionPanel.SecSelect.SetValue((int)maxDuration);
         }
       }
@@ -988,7 +988,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         _ETapeDeviceControlMode eMode = GGDeviceIOManager.GetInstance().GetTapeDeviceControlMode();
         uint nTime = GGDeviceIOManager.GetInstance().GetTapeDeviceControlStatus(_ETapeDeviceControlStatus.ePLUGIN_TAPEDEVICE_CONTROLSTATUS_MARKIN);
         object[] objectArray = new object[2];
-        objectArray[0] = eMode == _ETapeDeviceControlMode.ePLUGIN_TAPEDEVICE_CONTROLMODE_PLAY ? true : false;
+        objectArray[0] = eMode == _ETapeDeviceControlMode.ePLUGIN_TAPEDEVICE_CONTROLMODE_PLAY;
         objectArray[1] = nTime;
         Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(UpdateDVControlPanel), objectArray);
 
@@ -1068,11 +1068,11 @@ namespace Cyrofen.FensaVik.MediaImporter
       if (_AutoModePanel != null)
       {
         int count = _AutoModePanel.MediaListBox.GLBSelectedItems.Count;
-        bool b = (count > 0);
+        bool canCapture = (count > 0);
         bool discInserted = true;
         D2DDiscInserted(ref discInserted);
-        b = b && (discInserted);
-        _CaptureBaseView.CaptureButton.IsEnabled = b;
+        canCapture = canCapture && (discInserted);
+        _CaptureBaseView.CaptureButton.IsEnabled = canCapture;
         CalculateTotalDuration();
       }
     }
@@ -1184,7 +1184,7 @@ namespace Cyrofen.FensaVik.MediaImporter
           _ImportingPlugin.ShowEndMessage = false;
         _ImportingPlugin.SetImportDatas(this.ImportDeviceDataModel.SelectedMediaItemList);
 
-        _appService.ExecuteExternalPlugin(_ImportingPlugin as IMediaPlugin, ExecutePurpose.Import, null, AbortCallback, CompleteCallback);
+        _appService.ExecuteExternalPlugin(_ImportingPlugin, ExecutePurpose.Import, null, AbortCallback, CompleteCallback);
 
         GGDeviceIOManager.GetInstance().ImportTapeItems(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice,
             this.ImportDeviceDataModel.SelectedMediaItemList, this.ImportDeviceDataModel.ImportFolder);
@@ -1239,11 +1239,11 @@ namespace Cyrofen.FensaVik.MediaImporter
       }
       else if (this.CaptureDeviceDataModel.CaptureVideoFormat == _ECaptureFormat.CAPTUREFORMAT_DVDT)
       {
-        if (this.CaptureDeviceDataModel.CurrentQuality == 1)
+        if (this.CaptureDeviceDataModel.CurrentQuality == (int)CaptureQuality.Medium)
         {
           unitBitRate = _BetterSize;
         }
-        else if (this.CaptureDeviceDataModel.CurrentQuality == 2)
+        else if (this.CaptureDeviceDataModel.CurrentQuality == (int)CaptureQuality.Low)
         {
           unitBitRate = _GoodSize;
         }
@@ -1981,8 +1981,8 @@ namespace Cyrofen.FensaVik.MediaImporter
       // below applies only to disc captures.
       if (IsToEvent)
       {
-        DriveInfo systemDrive = new DriveInfo(Directory.GetDirectoryRoot(this.ImportDeviceDataModel.ImportFolder));
-        if (systemDrive.TotalFreeSpace < _MinCaptureSize2)
+        DriveInfo importDrive = new DriveInfo(Directory.GetDirectoryRoot(this.ImportDeviceDataModel.ImportFolder));
+        if (importDrive.TotalFreeSpace < _MinCaptureSize2)
           ContinueCapture(h, m, s);
         return;
       }
@@ -2328,10 +2328,10 @@ namespace Cyrofen.FensaVik.MediaImporter
       {
         // Two-way binding keeps the auto and manual time-code check boxes in step. Unbinding
         // clears both sides.
-        System.Windows.Data.Binding _Binding = new System.Windows.Data.Binding("IsChecked");
-        _Binding.Source = _DVCaptureOptionPanel.ImportTimeCodeCheckBox;
-        _Binding.Mode = System.Windows.Data.BindingMode.TwoWay;
-        _AutoModePanel.ImportTimeCodeCheckBox.SetBinding(CheckBox.IsCheckedProperty, _Binding);
+        System.Windows.Data.Binding binding = new System.Windows.Data.Binding("IsChecked");
+        binding.Source = _DVCaptureOptionPanel.ImportTimeCodeCheckBox;
+        binding.Mode = System.Windows.Data.BindingMode.TwoWay;
+        _AutoModePanel.ImportTimeCodeCheckBox.SetBinding(CheckBox.IsCheckedProperty, binding);
       }
       
     }
