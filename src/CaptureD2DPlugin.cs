@@ -590,17 +590,17 @@ namespace Cyrofen.FensaVik.MediaImporter
                         {
                             // For Burned, sender carries the burn result as a boxed bool; any
                             // other type would throw here.
-                            bool b = (bool)sender;
-                            string gs = "";
-                            if (b)
+                            bool burned = (bool)sender;
+                            string message = "";
+                            if (burned)
                             {
-                                gs = ResourceLoader.LoadString("BURN_DISC_COMPLETE");
+                                message = ResourceLoader.LoadString("BURN_DISC_COMPLETE");
                             }
                             else
                             {
-                                gs = ResourceLoader.LoadString("BURN_FAIL");
+                                message = ResourceLoader.LoadString("BURN_FAIL");
                             }
-                            _appService.MessageBox.Show(gs);
+                            _appService.MessageBox.Show(message);
                             // A failed eject is swallowed so the taskbar reset and Abort still run
                             // after the result box.
                             try
