@@ -234,23 +234,23 @@ namespace Cyrofen.FensaVik.MediaImporter
             string str = this.DataTB.Text;
             if (str != this.ZeroString && str != "")
             {
-                int num = str.Length;
-                int numZ = ZeroString.Length;
+                int textLength = str.Length;
+                int zeroLength = ZeroString.Length;
 
                 // Typing after ZeroString keeps only the first character that follows it, so "MM5"
                 // becomes "5", which is then shown as "05".
-                if (num >= numZ)
+                if (textLength >= zeroLength)
                 {
-                    if (str.Substring(0, numZ) == ZeroString)
+                    if (str.Substring(0, zeroLength) == ZeroString)
                     {
-                        str = str.Substring(numZ, 1);
+                        str = str.Substring(zeroLength, 1);
                     }
                 }
 
-                int nInt = 0;
+                int nValue = 0;
                 try
                 {
-                    nInt = int.Parse(str);
+                    nValue = int.Parse(str);
                 }
                 catch
                 {
@@ -258,15 +258,15 @@ namespace Cyrofen.FensaVik.MediaImporter
 
                 // A third digit typed after two keeps only the last digit: "123" becomes 3 and is
                 // shown as "03". Text that fails to parse becomes "00".
-                if (nInt > 99)
+                if (nValue > 99)
                 {
-                    nInt = nInt % 10;
+                    nValue = nValue % 10;
                 }
-                if (nInt > this.MaxValue)
+                if (nValue > this.MaxValue)
                 {
-                    nInt = this.MaxValue;
+                    nValue = this.MaxValue;
                 }
-                str = nInt.ToString().PadLeft(2, '0');
+                str = nValue.ToString().PadLeft(2, '0');
 
                 // The write only happens when the text changes, so the guard flag is never left
                 // set by a write that raises no event.
