@@ -1,7 +1,7 @@
 namespace Cyrofen.FensaVik.MediaImporter
 {
     /// <summary>
-    /// Begin and End bracket one scan; Finished is a separate state.
+    /// Begin and End bracket one scene of a tape scan; Finished marks the end of the tape.
     /// </summary>
     public enum ScanSceneState
     {
