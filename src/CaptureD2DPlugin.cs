@@ -779,17 +779,17 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             // Assumes discTypes is an ObservableCollectionWithSelector with an active disc type
             // and an active project format; otherwise this throws.
-            string strActiveIndexItem = ((ObservableCollectionWithSelector<Cyrofen.FensaVik.Create.Authoring.D2DDataModel.DiscType>)(D2DDataModel.discTypes)).ActiveItem.supportedProjectFormats.ActiveItem.Format;
+            string activeFormat = ((ObservableCollectionWithSelector<Cyrofen.FensaVik.Create.Authoring.D2DDataModel.DiscType>)(D2DDataModel.discTypes)).ActiveItem.supportedProjectFormats.ActiveItem.Format;
             string def_avchd = ResourceLoader.LoadString("FRIENDLY_NAME_AVCHD");
             string def_bdmv = ResourceLoader.LoadString("FRIENDLY_NAME_BDMV");
             // Format names are compared with the localized friendly names, so both sides come from
             // the same resource strings. AVCHD and BDMV names force 16:9; any other format is
             // treated as BDMV at 4:3.
-            if (strActiveIndexItem == def_avchd)
+            if (activeFormat == def_avchd)
             {
                 ShowVideoFormat(false, BurnFormat.BurnFormat_AVCHD, CaptureRatio.CAPTURERATIO_16by9);
             }
-            else if (strActiveIndexItem == def_bdmv)
+            else if (activeFormat == def_bdmv)
             {
                 ShowVideoFormat(false, BurnFormat.BurnFormat_BDMV, CaptureRatio.CAPTURERATIO_16by9);
             }
