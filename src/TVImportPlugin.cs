@@ -76,13 +76,13 @@ namespace Cyrofen.FensaVik.MediaImporter
                 // last one. For example, with 3 modes the index goes 2 → 0. The device is set
                 // before CurrentLanguage is updated, so the stored index changes only after the
                 // call is made.
-                int num = this.GetTVDataModel().CurrentLanguage + 1;
-                if (num == this.GetTVDataModel().SupportLanguageList.Count)
+                int nextLanguage = this.GetTVDataModel().CurrentLanguage + 1;
+                if (nextLanguage == this.GetTVDataModel().SupportLanguageList.Count)
                 {
-                    num = 0;
+                    nextLanguage = 0;
                 }
-                GGDeviceIOManager.GetInstance().SetCurrentAnalogTVAudioMode(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice, this.GetTVDataModel().SupportLanguageList[num]);
-                this.GetTVDataModel().CurrentLanguage = num;
+                GGDeviceIOManager.GetInstance().SetCurrentAnalogTVAudioMode(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice, this.GetTVDataModel().SupportLanguageList[nextLanguage]);
+                this.GetTVDataModel().CurrentLanguage = nextLanguage;
             }
             else
             {
@@ -100,12 +100,12 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 return;
             }
-            FrameworkElement element = CommonOperation.FindAncestor(typeof(TextBox), e.OriginalSource as UIElement);
-            FrameworkElement element2 = CommonOperation.FindAncestor(typeof(ComboBoxItem), e.OriginalSource as UIElement);
-            FrameworkElement element3 = CommonOperation.FindAncestor(typeof(ScrollBar), e.OriginalSource as UIElement);
+            FrameworkElement textBox = CommonOperation.FindAncestor(typeof(TextBox), e.OriginalSource as UIElement);
+            FrameworkElement comboBoxItem = CommonOperation.FindAncestor(typeof(ComboBoxItem), e.OriginalSource as UIElement);
+            FrameworkElement scrollBar = CommonOperation.FindAncestor(typeof(ScrollBar), e.OriginalSource as UIElement);
             // Clicks inside text boxes, combo box items and scroll bars keep their own focus. Any
             // other click moves keyboard focus to the channel control's plus button.
-            if (((element != null) && (element is TextBox)) || ((element2 != null) && (element2 is ComboBoxItem)) || ((element3 != null) && (element3 is ScrollBar)))
+            if (((textBox != null) && (textBox is TextBox)) || ((comboBoxItem != null) && (comboBoxItem is ComboBoxItem)) || ((scrollBar != null) && (scrollBar is ScrollBar)))
             {
                 return;
             }
@@ -122,11 +122,11 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 return;
             }
-            int tVCurrentChannel = GGDeviceIOManager.GetInstance().GetTVCurrentChannel(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            int currentChannel = GGDeviceIOManager.GetInstance().GetTVCurrentChannel(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
             // -1 means the current channel could not be read. The device is re-tuned only when it
             // is readable and differs from the requested one, so repeated events for the same
             // channel are ignored.
-            if ((tVCurrentChannel != -1) && (tVCurrentChannel != nChannel))
+            if ((currentChannel != -1) && (currentChannel != nChannel))
             {
                 this.SetChannelAndLanguage(nChannel);
                 this.TVChannelChangeReview();
@@ -197,23 +197,22 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         private int GetDefaultCountry()
         {
-            object localMachineRegistryValue = this._appService.RegistryService.GetLocalMachineRegistryValue("Preference", "COUNTRY_CODE", null, GGRDomain.FullName);
-            int num = (localMachineRegistryValue == null) ? 1 : ((int)localMachineRegistryValue);
-            if (localMachineRegistryValue == null)
+            object registryCountryCode = this._appService.RegistryService.GetLocalMachineRegistryValue("Preference", "COUNTRY_CODE", null, GGRDomain.FullName);
+            int countryCode = (registryCountryCode == null) ? 1 : ((int)registryCountryCode);
+            if (registryCountryCode == null)
             {
                 Trace.WriteLine("GetDefaultCountry Error", "[MediaImporter][TvImportPlugin][GetDefaultCountry]");
                 Trace.WriteLine("GetDefaultCountry Error", "[MediaImporter][TvImportPlugin][GetDefaultCountry]");
             }
 
-            int num2 = 0;
-            foreach (CountryClass @class in this.GetTVDataModel().CountryList)
+            foreach (CountryClass country in this.GetTVDataModel().CountryList)
             {
-                if (@class.CountryCode == num)
+                if (country.CountryCode == countryCode)
                 {
-                    return this.GetTVDataModel().CountryList.IndexOf(@class);
+                    return this.GetTVDataModel().CountryList.IndexOf(country);
                 }
             }
-            return num2;
+            return 0;
         }
 
         /// <summary>
@@ -224,39 +223,39 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         private bool TVDeviceChangePreSetting()
         {
-            List<_ECapDevPhysicalConnectorType> tVVideoInputSrcList = GGDeviceIOManager.GetInstance().GetTVVideoInputSrcList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-            GetTVDataModel().SetVideoSource(tVVideoInputSrcList);
+            List<_ECapDevPhysicalConnectorType> videoSources = GGDeviceIOManager.GetInstance().GetTVVideoInputSrcList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            GetTVDataModel().SetVideoSource(videoSources);
 
-            int tVCurrentVideoInputSrc = GGDeviceIOManager.GetInstance().GetTVCurrentVideoInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            int currentVideoSource = GGDeviceIOManager.GetInstance().GetTVCurrentVideoInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
             if (this._TVSettingPanel != null)
             {
                 // The device's current source index is used directly as the combo box index. This
                 // assumes SetVideoSource keeps the device's order.
-                this._TVSettingPanel.InpurtVidoeSourceComboBox.SelectedIndex = tVCurrentVideoInputSrc;
+                this._TVSettingPanel.InpurtVidoeSourceComboBox.SelectedIndex = currentVideoSource;
             }
-            tVVideoInputSrcList.Clear();
-            tVVideoInputSrcList = null;
+            videoSources.Clear();
+            videoSources = null;
 
-            List<string> tVAudioInputSrcList = GGDeviceIOManager.GetInstance().GetTVAudioInputSrcList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-            this.GetTVDataModel().SetAudioSource(tVAudioInputSrcList);
+            List<string> audioSources = GGDeviceIOManager.GetInstance().GetTVAudioInputSrcList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            this.GetTVDataModel().SetAudioSource(audioSources);
 
-            int tVCurrentAudioInputSrc = GGDeviceIOManager.GetInstance().GetTVCurrentAudioInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            int currentAudioSource = GGDeviceIOManager.GetInstance().GetTVCurrentAudioInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
             if (this._TVSettingPanel != null)
             {
-                this._TVSettingPanel.InputAudioSourceComboBox.SelectedIndex = tVCurrentAudioInputSrc;
+                this._TVSettingPanel.InputAudioSourceComboBox.SelectedIndex = currentAudioSource;
             }
-            tVAudioInputSrcList.Clear();
-            tVAudioInputSrcList = null;
+            audioSources.Clear();
+            audioSources = null;
 
-            List<CountryClass> tVCountryList = GGDeviceIOManager.GetInstance().GetTVCountryList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-            this.GetTVDataModel().SetCountryList(tVCountryList);
-            int tVCurrentCountry = GGDeviceIOManager.GetInstance().GetTVCurrentCountry(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-            tVCountryList.Clear();
-            tVCountryList = null;
+            List<CountryClass> countries = GGDeviceIOManager.GetInstance().GetTVCountryList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            this.GetTVDataModel().SetCountryList(countries);
+            int currentCountry = GGDeviceIOManager.GetInstance().GetTVCurrentCountry(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            countries.Clear();
+            countries = null;
 
             // The current source index must be a valid index into VideoSource, or this indexing
             // throws.
-            bool bIsTvFlag = this.GetTVDataModel().VideoSource[tVCurrentVideoInputSrc].InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner;
+            bool bIsTvFlag = this.GetTVDataModel().VideoSource[currentVideoSource].InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner;
             if (this._ChannelSelectCtrl != null)
             {
                 this._ChannelSelectCtrl.ChangeInputSourceMode(bIsTvFlag);
@@ -265,15 +264,15 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 //No Channel Table Exist
                 this.ShowPreSettingPannel(true);
-                this._PreSettingPanel.InputSourceComboBox.SelectedIndex = tVCurrentVideoInputSrc;
-                int num4 = this.GetDefaultCountry();
+                this._PreSettingPanel.InputSourceComboBox.SelectedIndex = currentVideoSource;
+                int defaultCountry = this.GetDefaultCountry();
                 // The default country index is pushed to the device only when it differs, so the
                 // scan that follows uses the same region the combo box shows.
-                if (tVCurrentCountry != num4)
+                if (currentCountry != defaultCountry)
                 {
-                    GGDeviceIOManager.GetInstance().SetTVCurrentCountry(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice, num4);
+                    GGDeviceIOManager.GetInstance().SetTVCurrentCountry(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice, defaultCountry);
                 }
-                this._PreSettingPanel.RegionComboBox.SelectedIndex = num4;
+                this._PreSettingPanel.RegionComboBox.SelectedIndex = defaultCountry;
                 return false;
             }
             return true;
@@ -292,10 +291,9 @@ namespace Cyrofen.FensaVik.MediaImporter
             // antenna.
             if ((this._PreSettingPanel.InputSourceComboBox.SelectedItem as InputVideoSrcClass).InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner)
             {
-                bool? isChecked = this._PreSettingPanel.CableRadio.IsChecked;
                 // RegionComboBox.SelectedIndex is passed as the device country index. This relies
                 // on CountryList holding the device's countries in the device's order.
-                this.TVScanSetInfo((isChecked.GetValueOrDefault() && isChecked.HasValue) ? true : false, this._PreSettingPanel.RegionComboBox.SelectedIndex);
+                this.TVScanSetInfo(this._PreSettingPanel.CableRadio.IsChecked == true, this._PreSettingPanel.RegionComboBox.SelectedIndex);
                 // The channel table window is opened in scan mode while the scan started above
                 // reports progress.
                 TVTableWindow.Domodal(this.GetTVDataModel(), true);
@@ -337,10 +335,10 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             // Refreshes the channel list and current channel from the device before opening the
             // table in view mode, so the window never shows stale data.
-            List<TVChannelInfo> tVChannelList = GGDeviceIOManager.GetInstance().GetTVChannelList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-            this.GetTVDataModel().SetTVChannelList(tVChannelList);
-            tVChannelList.Clear();
-            tVChannelList = null;
+            List<TVChannelInfo> channels = GGDeviceIOManager.GetInstance().GetTVChannelList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            this.GetTVDataModel().SetTVChannelList(channels);
+            channels.Clear();
+            channels = null;
 
             this.GetTVDataModel().CurrentChannel = GGDeviceIOManager.GetInstance().GetTVCurrentChannel(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
 
@@ -432,10 +430,8 @@ namespace Cyrofen.FensaVik.MediaImporter
                     return;
                 }
             }
-            CaptureDeviceDataModel deviceDataModel = this.CaptureDeviceDataModel;
-            bool? nullable = this._TVSettingPanel.Ratio4_3RadioButton.IsChecked;
             // When 4:3 is checked the ratio is 4:3; otherwise it is 16:9.
-            deviceDataModel.CurrentCaptureRatio = ((nullable.GetValueOrDefault() && nullable.HasValue) ? true : false) ? CaptureRatio.AspectRatio_4_3 : CaptureRatio.AspectRatio_16_9;
+            this.CaptureDeviceDataModel.CurrentCaptureRatio = (this._TVSettingPanel.Ratio4_3RadioButton.IsChecked == true) ? CaptureRatio.AspectRatio_4_3 : CaptureRatio.AspectRatio_16_9;
             this.D2DSetAspectRatio();
         }
 
@@ -459,14 +455,14 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         private void TVChannelChangeReview()
         {
-            int tVCurrentVideoInputSrc = GGDeviceIOManager.GetInstance().GetTVCurrentVideoInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-            if (this.GetTVDataModel().VideoSource[tVCurrentVideoInputSrc].InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner)
+            int currentVideoSource = GGDeviceIOManager.GetInstance().GetTVCurrentVideoInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            if (this.GetTVDataModel().VideoSource[currentVideoSource].InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner)
             {
-                int tVCurrentChannel = GGDeviceIOManager.GetInstance().GetTVCurrentChannel(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-                this.SetChannelAndLanguage(tVCurrentChannel);
+                int currentChannel = GGDeviceIOManager.GetInstance().GetTVCurrentChannel(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+                this.SetChannelAndLanguage(currentChannel);
                 if (this._ChannelSelectCtrl != null)
                 {
-                    this._ChannelSelectCtrl.Channel = tVCurrentChannel;
+                    this._ChannelSelectCtrl.Channel = currentChannel;
                 }
             }
         }
@@ -487,7 +483,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         private void TVImportPlugin_TVScanNotify(TVChannelInfo ChannelInfo, uint nChannelIndex, int lScanPercentage)
         {
             object[] objectArray = new object[] { ChannelInfo, nChannelIndex, lScanPercentage };
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(this.TVImportPlugin_TVScanNotify2), (object)objectArray);
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Input, new MoreParameterDelegate(this.TVImportPlugin_TVScanNotify2), objectArray);
         }
 
         private object TVImportPlugin_TVScanNotify2(object[] objectArray)
@@ -497,8 +493,8 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 return null;
             }
-            int num = (int)objectArray[2];
-            TVTableWindow.SetProgressValue(num);
+            int scanPercentage = (int)objectArray[2];
+            TVTableWindow.SetProgressValue(scanPercentage);
             TVChannelInfo item = objectArray[0] as TVChannelInfo;
             // Only channels the device marks as usable are listed.
             if (item.CanUse != 0)
@@ -507,7 +503,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
             // 100 percent marks the end of the scan: the window controls are re-enabled and the
             // device is tuned to its current channel.
-            if (num == 100)
+            if (scanPercentage == 100)
             {
                 TVTableWindow.EnableTVTableWindowUI(true);
                 this.TVChannelChangeReview();
@@ -529,20 +525,20 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void TVTableWindow_ExitButtonClick(object sender, RoutedEventArgs e)
         {
-            TVChannelRange tVChannelRange = GGDeviceIOManager.GetInstance().GetTVChannelRange(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            TVChannelRange channelRange = GGDeviceIOManager.GetInstance().GetTVChannelRange(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
             // A range of 0..0 means no channels are available, so nothing is tuned. Otherwise the
             // chosen channel is kept if it lies within the range, and the device falls back to the
             // minimum channel if it does not.
-            if ((tVChannelRange.MaxChannel != 0) || (tVChannelRange.MinChannel != 0))
+            if ((channelRange.MaxChannel != 0) || (channelRange.MinChannel != 0))
             {
                 int currentChannel = this.GetTVDataModel().CurrentChannel;
-                if ((currentChannel >= tVChannelRange.MinChannel) && (currentChannel <= tVChannelRange.MaxChannel))
+                if ((currentChannel >= channelRange.MinChannel) && (currentChannel <= channelRange.MaxChannel))
                 {
                     this.SetChannelAndLanguage(currentChannel);
                 }
                 else
                 {
-                    this.SetChannelAndLanguage(tVChannelRange.MinChannel);
+                    this.SetChannelAndLanguage(channelRange.MinChannel);
                 }
                 this.TVChannelChangeReview();
             }
@@ -567,10 +563,10 @@ namespace Cyrofen.FensaVik.MediaImporter
                     GGDeviceIOManager.GetInstance().SetTVCurrentAnalogInputSignalType(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice, _ECapDevTVInputSignalType.ECDES_ANTENNA);
                 }
             }
-            List<TVChannelInfo> tVChannelList = GGDeviceIOManager.GetInstance().GetTVChannelList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
-           this.GetTVDataModel().SetTVChannelList(tVChannelList);
-            tVChannelList.Clear();
-            tVChannelList = null;
+            List<TVChannelInfo> channels = GGDeviceIOManager.GetInstance().GetTVChannelList(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+            this.GetTVDataModel().SetTVChannelList(channels);
+            channels.Clear();
+            channels = null;
 
             this.GetTVDataModel().CurrentChannel = GGDeviceIOManager.GetInstance().GetTVCurrentChannel(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
         }
@@ -708,9 +704,9 @@ namespace Cyrofen.FensaVik.MediaImporter
             {
                 this.ShowPreSettingPannel(false);
             }
+            // Controls are enabled only when a device is present and opened successfully.
             this.EnableCaptureControls((captureDevice != null) && captureDevice.OpenDeviceSuccess);
             this.D2DSetActiveDevice(captureDevice);
-            // Controls are enabled only when a device is present and opened successfully.
             captureDevice = null;
             Trace.WriteLine("SetCurrentDevice End------------------------------------------------------------", "CaptureDevice");
         }
@@ -745,17 +741,17 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
             if ((h != 0) || (m != 0))
             {
-                // Converts the elapsed capture time to seconds, with 0xe10 being 3600. For
+                // Converts the elapsed capture time to seconds. For
                 // example, 1h 2m 5s gives 3600 + 120 + 5 = 3725. Nothing here runs until at least
                 // a minute has passed, because h and m must not both be zero.
-                uint num = ((h * 0xe10) + (m * 60)) + s;
+                uint elapsedSeconds = ((h * 3600) + (m * 60)) + s;
                 // The configured end time in seconds. Only hours and minutes are used, so 1h 30m
                 // gives 5400. A value of 0 means no end time, and the check below then never stops
                 // the capture.
-                uint num2 = (this.CaptureDeviceDataModel.HourEndTime * 0xe10) + (this.CaptureDeviceDataModel.MinEndTime * 60);
+                uint endTimeSeconds = (this.CaptureDeviceDataModel.HourEndTime * 3600) + (this.CaptureDeviceDataModel.MinEndTime * 60);
                 // The capture stops only once the elapsed time is strictly past the end time, and
                 // only when an end time has been set.
-                if ((num > num2) && (num2 != 0))
+                if ((elapsedSeconds > endTimeSeconds) && (endTimeSeconds != 0))
                 {
                     this.ExecuteCaptureVideoBT(false);
                     if (this.IsToDevice)
@@ -807,9 +803,9 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         protected override int SetCaptureFormats(bool bIsDVBT)
         {
-            int num = base.SetCaptureFormats(bIsDVBT);
-            this._TVSettingPanel.VideoFormatComboBox.SelectedIndex = num;
-            return num;
+            int formatIndex = base.SetCaptureFormats(bIsDVBT);
+            this._TVSettingPanel.VideoFormatComboBox.SelectedIndex = formatIndex;
+            return formatIndex;
         }
 
         public override _ECapDevTimeBase GetCaptureDeviceTimeBase()
@@ -817,15 +813,15 @@ namespace Cyrofen.FensaVik.MediaImporter
             MediaCaptureDevice currentMediaDevice = this.ImportDeviceDataModel.CurrentMediaDevice as MediaCaptureDevice;
             if ((currentMediaDevice != null) && currentMediaDevice.OpenDeviceSuccess)
             {
-                int tVCurrentVideoInputSrc = GGDeviceIOManager.GetInstance().GetTVCurrentVideoInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+                int currentVideoSource = GGDeviceIOManager.GetInstance().GetTVCurrentVideoInputSrc(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
                 // For tuner input, the frame rate follows the current country's TV system: PAL
                 // gives 50 fps and any other system gives 60 fps. For other inputs, or when no
                 // device is open, the base class decides.
-                if (this.GetTVDataModel().VideoSource[tVCurrentVideoInputSrc].InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner)
+                if (this.GetTVDataModel().VideoSource[currentVideoSource].InputVideoSrc == _ECapDevPhysicalConnectorType.ECDPCT_Tuner)
                 {
-                    int tVCurrentCountry = GGDeviceIOManager.GetInstance().GetTVCurrentCountry(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
+                    int currentCountry = GGDeviceIOManager.GetInstance().GetTVCurrentCountry(this.ImportDeviceDataModel.CurrentMediaDevice.DeviceIODevice);
                     // The device's current country index must be valid within CountryList.
-                    if (this.GetTVDataModel().CountryList[tVCurrentCountry].TVSystem != _ECapDevTVSystem.ECDTSS_PAL)
+                    if (this.GetTVDataModel().CountryList[currentCountry].TVSystem != _ECapDevTVSystem.ECDTSS_PAL)
                     {
                         return _ECapDevTimeBase.ECDTB_60fps;
                     }
@@ -1140,18 +1136,18 @@ namespace Cyrofen.FensaVik.MediaImporter
                 long maxCaptureDuration = this.D2DDataModel.MaxCaptureDuration;
                 // The requested recording length in seconds, taken from the hour and minute
                 // selectors. For example, 2h 15m gives 7200 + 900 = 8100.
-                long num2 = (this._ChannelSelectCtrl.HourSelect.Value * 0xe10) + (this._ChannelSelectCtrl.MinSelect.Value * 60);
+                long requestedSeconds = (this._ChannelSelectCtrl.HourSelect.Value * 3600) + (this._ChannelSelectCtrl.MinSelect.Value * 60);
                 // When no length is chosen, or the chosen length is longer than the disc can hold,
                 // the selectors are reset to the maximum. For example, a MaxCaptureDuration of
                 // 7500 gives hours = 2, leaves 300, and gives minutes = 5. Any remaining seconds
                 // are dropped.
-                if ((num2 == 0L) || (num2 > maxCaptureDuration))
+                if ((requestedSeconds == 0L) || (requestedSeconds > maxCaptureDuration))
                 {
-                    int num3 = (int)(maxCaptureDuration / 3600L);
-                    maxCaptureDuration -= 3600 * num3;
-                    int num4 = (int)(maxCaptureDuration / 60L);
-                    this._ChannelSelectCtrl.HourSelect.SetValue(num3);
-                    this._ChannelSelectCtrl.MinSelect.SetValue(num4);
+                    int hours = (int)(maxCaptureDuration / 3600L);
+                    maxCaptureDuration -= 3600 * hours;
+                    int minutes = (int)(maxCaptureDuration / 60L);
+                    this._ChannelSelectCtrl.HourSelect.SetValue(hours);
+                    this._ChannelSelectCtrl.MinSelect.SetValue(minutes);
                 }
             }
         }
