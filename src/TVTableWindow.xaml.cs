@@ -13,7 +13,7 @@ namespace Cyrofen.FensaVik.MediaImporter
     /// </summary>
     public partial class TVTableWindow : Window
     {
-        //懶懶= Singleton =懶懶
+        //===== Singleton =====
         private static TVTableWindow _Instance = null;
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         private bool _IsInputSignalTypeChanged = true;
 
-        //懶懶= Constructors =懶懶
+        //===== Constructors =====
         protected TVTableWindow()
         {
             InitializeComponent();
@@ -49,7 +49,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 InputRadioButtonCheck(sender == CableRadio);
         }
 
-        //懶懶= Static Methods =懶懶
+        //===== Static Methods =====
         public static void Domodal(TVImportDataModel tvImportDataModel, bool bAutoScan)
         {
             // Reset first so that OnClosing does not keep the flag from an earlier dialog.
@@ -96,16 +96,16 @@ namespace Cyrofen.FensaVik.MediaImporter
 
 
 
-        //懶懶= events =懶懶
+        //===== events =====
         public static event ButtonClickEventHandler ScanButtonClick;
         public static event RoutedEventHandler ExitButtonClick;
         public static event VoidOneDelegate InputRadioButtonCheck;
 
-        //懶懶= Properties =懶懶
+        //===== Properties =====
         public static Boolean IsOpened { get; set; }
 
 
-        //懶懶= Methods =懶懶
+        //===== Methods =====
         void TVTableWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             this.DragMove();
@@ -199,12 +199,12 @@ namespace Cyrofen.FensaVik.MediaImporter
             bool bIsCableChecked = CableRadio.IsChecked ?? false;
             int nRegionIndex = RegionComboBox.SelectedIndex;
 
-            // 待清除以懶釋記餚遐y
+            // Detach the handlers to release memory.
             ScanButton.Click -= new RoutedEventHandler(ScanButton_Click);
             ExitButton.Click -= new RoutedEventHandler(ExitButton_Click);
             MouseLeftButtonDown -= new MouseButtonEventHandler(TVTableWindow_MouseLeftButtonDown);
 
-            // 空殼懂以懶釋記餚遐y
+            // Empty the item sources to release memory.
             RegionComboBox.ItemsSource = null;
             ChannelListView.ItemsSource = null;
 
