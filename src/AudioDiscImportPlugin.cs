@@ -81,7 +81,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             this.GetDataModel().CurrentMediaDevice = AudioDiscDevice;
 
             // With no device the settings are disabled and the "no files" text is shown.
-            this._AudioDiscImportView.SettingsContent.IsEnabled = !(AudioDiscDevice == null);
+            this._AudioDiscImportView.SettingsContent.IsEnabled = AudioDiscDevice != null;
             this._AudioDiscImportView.NoFilesTB.Visibility = (AudioDiscDevice == null) ? Visibility.Visible : Visibility.Hidden;
 
         }
@@ -679,17 +679,17 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             if (this.GetDataModel().MediaItemList.Count > 0)
             {
-                ImportAudioItem temp = this.GetDataModel().MediaItemList[0] as ImportAudioItem;
+                ImportAudioItem firstItem = this.GetDataModel().MediaItemList[0] as ImportAudioItem;
 
                 // The first track's album becomes the suggested event name, but only if something
                 // is left after RemoveBadChars. The album text is set as it is, not the filtered
                 // text.
-                if (temp.Album != null && temp.Album != string.Empty)
+                if (firstItem.Album != null && firstItem.Album != string.Empty)
                 {
-                    string retVal = RemoveBadChars(temp.Album);
-                    if (!String.IsNullOrEmpty(retVal))
+                    string filteredAlbum = RemoveBadChars(firstItem.Album);
+                    if (!String.IsNullOrEmpty(filteredAlbum))
                     {
-                        this._AudioDiscImportView.NewEventPanel.EventComboBox.Text = (temp.Album);
+                        this._AudioDiscImportView.NewEventPanel.EventComboBox.Text = firstItem.Album;
                     }
                 }
             }
