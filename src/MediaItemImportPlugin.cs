@@ -583,11 +583,11 @@ namespace Cyrofen.FensaVik.MediaImporter
                 }
                 for (int i = 0; i < _upsupportMediaItemList.Count; i++)
                 {
-                  ImportItem report = _upsupportMediaItemList[i];
+                  ImportItem unsupportedItem = _upsupportMediaItemList[i];
 
-                  if (this.ImportDeviceDataModel.MediaItemList.Contains(report))
+                  if (this.ImportDeviceDataModel.MediaItemList.Contains(unsupportedItem))
                   {
-                    this.ImportDeviceDataModel.MediaItemList.Remove(report);
+                    this.ImportDeviceDataModel.MediaItemList.Remove(unsupportedItem);
                   }
                 }
 
@@ -695,8 +695,8 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             long lSize = mediaItem.FileSize; 
             
-            string strFileMoneyDate = Win32API.GetDetailedSystemTime(mediaItem.FileLastWriteTime);
-            int duplicatedMediaCount = _appService.MediaLibrary.IsMediaItemDuplicated(null, ref lSize, strFileMoneyDate);
+            string strFileModifyDate = Win32API.GetDetailedSystemTime(mediaItem.FileLastWriteTime);
+            int duplicatedMediaCount = _appService.MediaLibrary.IsMediaItemDuplicated(null, ref lSize, strFileModifyDate);
             bool hasImported = duplicatedMediaCount > 0;
 
             return hasImported;
@@ -716,8 +716,8 @@ namespace Cyrofen.FensaVik.MediaImporter
             }
             IMediaItem aMIT = _appService.MediaLibrary.CreateMediaItem(type);
             aMIT.FileSize = mediaItem.FileSize;
-            string strFileMoneyDate = Win32API.GetDetailedSystemTime(mediaItem.FileLastWriteTime);
-            aMIT.SetItemInfo("ModificationDate", strFileMoneyDate);
+            string strFileModifyDate = Win32API.GetDetailedSystemTime(mediaItem.FileLastWriteTime);
+            aMIT.SetItemInfo("ModificationDate", strFileModifyDate);
             bool hasImported = _appService.MediaLibrary.IsMediaItemDuplicated(aMIT);
             return hasImported;
         }
@@ -1531,7 +1531,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             _AddImportItemToMLEPanel = null;
         }
 
-        private void VideoImportPlugin_GetAllMediaItemThumbnailCompletedEvent()
+        private void MediaItemImportPlugin_GetAllMediaItemThumbnailCompletedEvent()
         {
             if (AutoImportMode)
             {
@@ -1553,13 +1553,13 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         private void OEMInstallPluginMiscSetting()
         {
-            GetAllMediaItemThumbnailCompletedEvent += new GetAllMediaItemThumbnailCompletedEventHandler(VideoImportPlugin_GetAllMediaItemThumbnailCompletedEvent);
+            GetAllMediaItemThumbnailCompletedEvent += new GetAllMediaItemThumbnailCompletedEventHandler(MediaItemImportPlugin_GetAllMediaItemThumbnailCompletedEvent);
             _MediaItemImportView.SelectItemPanel.MediaListBox.GroupLBSelectionChanged += OEMMediaListBox_GroupLBSelectionChanged;
         }
 
         private void OEMUnInstallPluginMiscSetting()
         {
-            GetAllMediaItemThumbnailCompletedEvent -= VideoImportPlugin_GetAllMediaItemThumbnailCompletedEvent;
+            GetAllMediaItemThumbnailCompletedEvent -= MediaItemImportPlugin_GetAllMediaItemThumbnailCompletedEvent;
             _MediaItemImportView.SelectItemPanel.MediaListBox.GroupLBSelectionChanged -= OEMMediaListBox_GroupLBSelectionChanged;
         }
 
@@ -1857,11 +1857,11 @@ namespace Cyrofen.FensaVik.MediaImporter
             ImportDeviceDataModel.ImportTotalSize = 0;
             if (_MediaItemImportViewModel.DeviceMode == DeviceMode.File || (_MediaItemImportViewModel.DeviceMode == DeviceMode.DVD && _DVDType != DVDType.DVD))
             {
-                foreach (ImportItem obj in ImportDeviceDataModel.MediaItemList)
+                foreach (ImportItem item in ImportDeviceDataModel.MediaItemList)
                 {
-                    if (_MediaItemImportView.SelectItemPanel.MediaListBox.GLBSelectedItems.Contains(obj))
+                    if (_MediaItemImportView.SelectItemPanel.MediaListBox.GLBSelectedItems.Contains(item))
                     {
-                        AddImportItem(obj);
+                        AddImportItem(item);
                     }
                 }
             }
