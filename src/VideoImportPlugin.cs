@@ -65,11 +65,11 @@ namespace Cyrofen.FensaVik.MediaImporter
                 // device is treated as a disc.
                 if (videoDevice.DeviceType == _EDeviceType._EDeviceType_Camcorder || videoDevice.DeviceType == _EDeviceType._EDeviceType_DvrStation || videoDevice.DeviceType == _EDeviceType._EDeviceType_DSC)
                 {
-                    _MediaItemImportViewModel.DeviceMode = Cyrofen.FensaVik.MediaImporter.DeviceMode.File;
+                    _MediaItemImportViewModel.DeviceMode = DeviceMode.File;
                 }
                 else
                 {
-                    _MediaItemImportViewModel.DeviceMode = Cyrofen.FensaVik.MediaImporter.DeviceMode.DVD;
+                    _MediaItemImportViewModel.DeviceMode = DeviceMode.DVD;
                 }
 
                 _appService.BusyCursor.Show();
@@ -104,7 +104,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 }
                 if (_properties.ContainsKey("ImportType"))
                 {
-                    _ImportType = _properties["ImportType"].ToString() == "Image" ? ImportType.OnlyImage : Cyrofen.FensaVik.MediaImporter.ImportType.OnlyVideo;
+                    _ImportType = _properties["ImportType"].ToString() == "Image" ? ImportType.OnlyImage : ImportType.OnlyVideo;
                 }
             }
             catch 
@@ -209,16 +209,16 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         protected override string GetActiveDeviceName()
         {
-            string ref_key = @"HKEY_CURRENT_USER\Software\Cyrofen\CyrofenMy Photo\2\PhotoDownloader";
-            object obj = Registry.GetValue(ref_key, "AutoplayDrive", null);
-            if (obj != null)
+            string keyName = @"HKEY_CURRENT_USER\Software\Cyrofen\CyrofenMy Photo\2\PhotoDownloader";
+            object autoplayDrive = Registry.GetValue(keyName, "AutoplayDrive", null);
+            if (autoplayDrive != null)
             {
-                string str = obj.ToString();
-                int len = str.Length;
-                if (len >0 && str[len - 1] == '\\')
-                    return str.Substring(0, len - 1);
+                string drive = autoplayDrive.ToString();
+                int len = drive.Length;
+                if (len >0 && drive[len - 1] == '\\')
+                    return drive.Substring(0, len - 1);
                 else
-                    return obj.ToString();
+                    return autoplayDrive.ToString();
             }
             return string.Empty;
         }
@@ -319,7 +319,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         protected override void EnumCompletedAction()
         {
-            if (_MediaItemImportViewModel.DeviceMode == Cyrofen.FensaVik.MediaImporter.DeviceMode.DVD)
+            if (_MediaItemImportViewModel.DeviceMode == DeviceMode.DVD)
             {
                 if (_MediaItemImportView != null && _MediaItemImportView.ImportControlPanel.ImportButton.IsEnabled)
                 {
@@ -337,7 +337,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         protected override void SetEventView()
         {
             if (_appService != null)
-                _appService.WorkspaceController.FilterMode = Cyrofen.FensaVik.PluginCommon.MediaFilterMode.Video;
+                _appService.WorkspaceController.FilterMode = MediaFilterMode.Video;
         }
 
         protected override void ImportingPluginCustomize()
