@@ -85,7 +85,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 if (dvdDevice != null
                     && dvdDevice.DeviceType != _EDeviceType.UIC_PHOTO_DISC_DEVICE)
                 {
-                    AddDevice(md as MediaVideoDiscDevice);
+                    AddDevice(dvdDevice);
                 }
             }
         }

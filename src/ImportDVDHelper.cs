@@ -158,7 +158,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 foreach (Object obj in selectedItems)
                 {
                     ImportDVDItem item = obj as ImportDVDItem;
-                    if (!titleList.Contains((item).PresentIndex))
+                    if (!titleList.Contains(item.PresentIndex))
                     {
                         importItemList.Add(item);
                     }

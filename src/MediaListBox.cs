@@ -57,7 +57,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         public static readonly System.Windows.DependencyProperty LastSelectIndexProperty =
                 System.Windows.DependencyProperty.RegisterAttached("LastSelectIndex", typeof(int), typeof(MediaListBoxItem),
-                new System.Windows.UIPropertyMetadata((int)0));
+                new System.Windows.UIPropertyMetadata(0));
 
         public static int GetLastSelectIndex(DependencyObject obj)
         {

@@ -16,7 +16,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
         public NotifyChekcBox()
         {
-            this.Loaded += (a, b) => ImportDVDHelper.GetInstance().AddTitleCheckBox(this);
+            this.Loaded += (sender, e) => ImportDVDHelper.GetInstance().AddTitleCheckBox(this);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 {
     #region Thumbnail Data
     // feed-back data model
-    public class ThumbnailData : Object
+    public class ThumbnailData
     {
         // public properties
         public BitmapSource SourceBitmap

@@ -158,7 +158,7 @@ namespace Cyrofen.FensaVik.MediaImporter
             // Stops shell change tracking on the tree view, which this plugin hides below.
             _MediaItemImportView.ExploreTreeView.RemoveShellChange();
             _MediaItemImportView.SelectItemPanel.MediaListBox.GroupProperty = "";
-            ((ItemsControl)_MediaItemImportView.SelectItemPanel.MediaListBox).ItemTemplateSelector = _MediaItemImportView.Resources["ImportItemTemplateSelectorForDSC"] as DataTemplateSelector;
+            _MediaItemImportView.SelectItemPanel.MediaListBox.ItemTemplateSelector = _MediaItemImportView.Resources["ImportItemTemplateSelectorForDSC"] as DataTemplateSelector;
             _MediaItemImportView.ShowTreeView(false);
             _MediaItemImportView.ShowChooseDevicePanel(true, ResourceLoader.LoadString("IMPORTER_DSC"));
             _MediaItemImportView.NoFilesTB.Text = ResourceLoader.LoadString("IMPORTER_NOFILE");
