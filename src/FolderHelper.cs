@@ -24,13 +24,13 @@ namespace Cyrofen.FensaVik.MediaImporter
         {
             string strFolder = DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "-" + DateTime.Now.Day.ToString().PadLeft(2, '0');
             char ch = 'a';
-            string strFolder1 = strFolder;
+            string strCandidateFolder = strFolder;
             // Each pass tries the next suffix: "2024-05-09a", then "b" up to "z"; after "z" the
             // base gains a fixed "a", so the next tries are "2024-05-09aa", "2024-05-09ab" and on.
-            while (ContentEvent(appService, strFolder1))
+            while (ContainsEvent(appService, strCandidateFolder))
             {
                 //to next loop
-                strFolder1 = strFolder + ch.ToString();
+                strCandidateFolder = strFolder + ch.ToString();
                 ch++;
                 // Wrapping keeps the suffix a single letter after the growing base, so names never
                 // repeat and the loop ends once an unused name is found.
@@ -41,7 +41,7 @@ namespace Cyrofen.FensaVik.MediaImporter
                 }
             }
 
-            return strFolder1;
+            return strCandidateFolder;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// </summary>
         /// <param name="strEventName">eventname</param>
         /// <returns>true:already exist events ; false:there has no events exist</returns>
-        private static bool ContentEvent(IAppService appService, string strEventName)
+        private static bool ContainsEvent(IAppService appService, string strEventName)
         {
             // Compares names exactly and case-sensitively against every event in the library's
             // default view.
