@@ -47,7 +47,7 @@ namespace Cyrofen.FensaVik.MediaImporter
         /// <summary>
         /// 490 * 1024 * 1024 = 513,802,240 bytes.
         /// </summary>
-        protected long _MinCaptureSize2 = ((long)490 * 1024 * 1024); //apply 490 MB
+        protected long _MinCaptureFreeSpace = ((long)490 * 1024 * 1024); //apply 490 MB
         protected bool _ResetCaptureTimeCode = true;
 
         protected uint _BestSize = 1048576;
@@ -1010,7 +1010,7 @@ namespace Cyrofen.FensaVik.MediaImporter
 
             // Below 490 MB free (513,802,240 bytes) on the import folder's drive, the recording is
             // split into a new segment instead of running the disk full.
-            if (importDrive.TotalFreeSpace < _MinCaptureSize2)
+            if (importDrive.TotalFreeSpace < _MinCaptureFreeSpace)
             {
                 ContinueCapture(h, m, s);
             }

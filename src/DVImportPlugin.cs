@@ -1982,7 +1982,7 @@ namespace Cyrofen.FensaVik.MediaImporter
       if (IsToEvent)
       {
         DriveInfo importDrive = new DriveInfo(Directory.GetDirectoryRoot(this.ImportDeviceDataModel.ImportFolder));
-        if (importDrive.TotalFreeSpace < _MinCaptureSize2)
+        if (importDrive.TotalFreeSpace < _MinCaptureFreeSpace)
           ContinueCapture(h, m, s);
         return;
       }

@@ -729,11 +729,11 @@ namespace Cyrofen.FensaVik.MediaImporter
             if (this.IsToEvent)
             {
                 // When importing to a folder, the free space on the drive that holds the import
-                // folder is checked on every time tick. If it drops below _MinCaptureSize2,
+                // folder is checked on every time tick. If it drops below _MinCaptureFreeSpace,
                 // ContinueCapture is handed the time and the end-time check below is skipped for
                 // this tick.
                 DriveInfo info = new DriveInfo(Directory.GetDirectoryRoot(this.ImportDeviceDataModel.ImportFolder));
-                if (info.TotalFreeSpace < this._MinCaptureSize2)
+                if (info.TotalFreeSpace < this._MinCaptureFreeSpace)
                 {
                     this.ContinueCapture(h, m, s);
                     return;
